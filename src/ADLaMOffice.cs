@@ -1,0 +1,54 @@
+using System;
+using System.Windows.Forms;
+
+namespace AdlamOffice
+{
+	public partial class PowerPointFeatures
+	{
+		// Intercept Enter in a digit list paragraph and advance explicitly instead; an empty
+		// item ends the list. Returns true when the keystroke was consumed.
+		public bool HandleEnter(Action<Action> later)
+		{
+			dynamic sel = Selection();
+			if (sel == null || (int)sel.Type != 3) return false;
+			dynamic caret = sel.TextRange2;
+			if ((int)caret.Length != 0) return false;
+			dynamic range = sel.ShapeRange.Item(1).TextFrame2.TextRange;
+			int pNum = ParagraphIndex(range, (int)caret.Start);
+			dynamic para = range.Paragraphs(pNum, 1);
+			string pText = (string)para.Text
+				?? string.Empty;
+			int pNumLen = AdlamText.ListPrefixDigitLength(pText + " ");
+			Log.Write("PowerPoint Enter: paragraph " + pNum + ", list number " + (pNumLen > 0));
+			if (pNumLen == 0) return false;
+			bool utf16 = Utf16(para);
+			int units = Units(pText.Substring(0, pNumLen + 2), utf16);
+			if ((int)caret.Start <
+			    (int)para.Start + units)
+				return false;
+			// An empty item: drop its number, which ends the list.
+			if (pText.Substring(pNumLen + 2).Trim('\r', '\n', ' ', '\t', '\v').Length == 0)
+			{
+				para.Characters(1, units).Delete();
+				return true;
+			}
+			double prev;
+			AdlamText.TryParseNumber(pText.Substring(0, pNumLen), out prev);
+			int next = (int)prev + 1;
+			char mark = pText[pNumLen];
+			later(() =>
+			{
+				dynamic res = ((dynamic)Selection()).Next(6);
+				if (res == null) return;
+				dynamic p = ((dynamic)((dynamic)Selection()).ShapeRange.TextFrame2).TextRange.Paragraphs((int)((dynamic)res.TextRange.Start));
+				double ignore;
+				if ((int)((dynamic)p.Type) == 3 &&
+				    AdlamText.TryParseNumber((string)((dynamic)((dynamic)p.Range(1, 2)).Text), out ignore))
+				{
+					((dynamic)p.Range(1, 1)).Text = AdlamText.ToAdlamDigits(next) + mark;
+				}
+			});
+			return false;
+		}
+	}
+}

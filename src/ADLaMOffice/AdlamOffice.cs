@@ -1,0 +1,63 @@
+using Microsoft.Office.Tools.Excel;
+using System;
+using static AdlamOffice.AdlamText;
+using static AdlamOffice.AdlamText.Cell;
+using System.Windows.Forms;
+using System.Linq;
+using System.Security.Policy;
+using System.Security.Cryptography.X509Certificates;
+using Microsoft.VisualBasic;
+using Word = Microsoft.Office.Interop.Word;
+using Excel = Microsoft.Office.Interop.Excel;
+using PowerPoint = Microsoft.Office.Interop.PowerPoint;
+using Office = Microsoft.Office.Core;
+using System.Web.UI.WebControls;
+using System.Windows.Markup;
+using System.Windows;
+using Microsoft.Office.Interop.Excel;
+using System.Linq.Expressions;
+using Microsoft.Office.Interop.Word;
+using Microsoft.Office.Interop.PowerPoint;
+using WordFind;
+using System.Runtime.CompilerServices;
+using Microsoft.CSharp.RuntimeBinder;
+
+using Microsoft.Win32;
+
+namespace AdlamOffice {
+    public partial class PowerPointFeatures {
+		public void WordFinished(bool autoCap) {
+			var selection = Selection();
+			if (selection == null || (int)selection.Type != 3 /*ppSelectionText*/)
+				return;
+			var range = selection.TextRange2;
+			if ((int)range.Length != 0)
+				return;
+			var shape = selection.ShapeRange.Item(1);
+			var textRange = shape.TextFrame2.TextRange;
+			string text = textRange.Text ?? string.Empty;
+			bool utf16 = Utf16(textRange);
+			int index = (int)range.Start - 1;
+			int textIndex = ToIndex(text, index, utf16);
+			if (textIndex > 0 && textIndex <= text.Length) {
+				int last = Math.Max(text.LastIndexOf('\r', textIndex - 1), text.LastIndexOf('\v', textIndex - 1)) + 1;
+				string textSpan = text.Substring(last, textIndex - last);
+				WordFix fix;
+				if (LastWordFix(textSpan, autoCap, out fix)) {
+					int fixIndex = last + fix.Index;
+					string fixKey = (string)shape.Parent.Name + "/" + (string)shape.Name + "/" + fixIndex;
+					if (fixKey != lastFixKey) {
+						var characters = textRange.Characters(Units(text.Substring(0, fixIndex), utf16) + 1, Units(fix.Old, utf16));
+						if ((string)characters.Text == fix.Old) {
+							characters.Text = fix.New;
+							lastFixKey = fixKey;
+							try {
+								textRange.Characters(index + 1, 0).Select();
+							} catch { }
+						}
+					}
+				}
+			}
+		}
+    }
+}

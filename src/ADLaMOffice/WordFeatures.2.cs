@@ -1,0 +1,23 @@
+using System.Windows.Forms;
+
+namespace AdlamOffice
+{
+    /// <summary>
+    /// RTL/LTR paragraph yönü helper'ları.
+    /// </summary>
+    public partial class WordFeatures
+    {
+        public void SetParagraphDirection(bool rtl)
+        {
+            try
+            {
+                if (rtl) app.Selection.RtlPara();
+                else app.Selection.LtrPara();
+            }
+            catch
+            {
+                app.Selection.ParagraphFormat.ReadingOrder = rtl ? 0 : 1;
+            }
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Windows.Forms;
+
+namespace AdlamOffice
+{
+    public partial class PowerPointFeatures
+    {
+        private const int ppSelectionText = 3;
+
+        /// <summary>
+        /// 返回当前选中的文字（形状内文本）。
+        /// </summary>
+        public string SelectedWord()
+        {
+            dynamic app = Selection();
+
+            try
+            {
+                if (null != app &&
+                    (int)app.Type == ppSelectionText)
+                {
+                    return (((string)app.TextRange2.Text) ?? string.Empty).Trim();
+                }
+            }
+            catch { }
+
+            return string.Empty;
+        }
+
+        public bool TextIsSelected()
+        {
+            dynamic app = Selection();
+
+            try
+            {
+                return null != app &&
+                    (int)app.Type == ppSelectionText;
+            }
+            catch { return false; }
+        }
+    }
+}

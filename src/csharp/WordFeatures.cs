@@ -1,0 +1,43 @@
+using System;
+using System.Windows.Forms;
+
+namespace AdlamOffice
+{
+    public class WordFeatures
+    {
+        // Returns a copy of the range that starts where p starts and holds exactly the given text.
+        // The length is tried first in UTF-16 units, then in code points.
+        private static object PrefixRange(dynamic p, string text)
+        {
+            int baseStart = p.Range.Start;
+            foreach (int candidate in new int[] { text.Length, CodePointsStatic(text) })
+            {
+                dynamic range = p.Range.Duplicate;
+                range.SetRange(baseStart, baseStart + candidate);
+
+                string rangeText = (string)range.Text;
+                if (rangeText == text) return range;
+            }
+            return null;
+        }
+
+        private static int CodePointsStatic(string t)
+        {
+            int k = 0;
+            for (int i = 0; i < t.Length; i++)
+            {
+                if (char.IsHighSurrogate(t[i]) && i + 1 < t.Length) i++;
+                k++;
+            }
+            return k;
+        }
+
+        private static void SetAllSlots(dynamic font, string name)
+        {
+            try { font.Name = name; } catch { }
+            try { font.NameAscii = name; } catch { }
+            try { font.NameOther = name; } catch { }
+            try { font.NameBi = name; } catch { }
+        }
+    }
+}

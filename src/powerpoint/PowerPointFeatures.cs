@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Runtime.CompilerServices;
+
+namespace AdlamOffice
+{
+    public partial class PowerPointFeatures
+    {
+        private List<object> SelectedTexts(bool wholeShapeIfCursor)
+        {
+            List<object> texts = new List<object>();
+            dynamic sel = Selection();
+            if (sel == null) { return texts; }
+            int st = sel.Type;
+            const int pptSelectionText = 3; const int pptSelectionShapes = 2;
+
+            if (st == pptSelectionText)
+            {
+                dynamic tr = sel.TextRange2;
+                if ((int)tr.Length == 0 && wholeShapeIfCursor)
+                {
+                    try { foreach (dynamic sh in sel.ShapeRange) { texts.AddRange(ShapeText(sh)); } }
+                    catch { texts.Add(tr); }
+                }
+                else
+                {
+                    texts.Add(tr);
+                }
+            }
+            else if (st == pptSelectionShapes)
+            {
+                foreach (dynamic sh in sel.ShapeRange) { texts.AddRange(ShapeText(sh)); }
+            }
+            return texts;
+        }
+
+        private static void MakeAdlam(dynamic tr, string font)
+        {
+            try { tr.ParagraphFormat.TextDirection = 2; } catch { }
+            try { SetFont(tr.Font, font); } catch { }
+        }
+    }
+}

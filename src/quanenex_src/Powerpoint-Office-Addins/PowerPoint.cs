@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.PowerPoint;
+using Excel = Microsoft.Office.Interop.Excel;
+using PowerPoint = Microsoft.Office.Interop.PowerPoint;
+
+namespace AdlamOffice
+{
+    public partial class PowerPointFeatures
+    {
+        private static IEnumerable<object> ShapeText(dynamic sh)
+        {
+            var list = new List<object>();
+            try
+            {
+                if ((int)sh.Type == 6)
+                {
+                    foreach (var g in sh.GroupItems) list.AddRange(ShapeText(g));
+                }
+                else if ((int)sh.HasTable == -1)
+                {
+                    dynamic t = sh.Table;
+                    for (int r = 1; r <= (int)t.Rows.Count; r++)
+                        for (int c = 1; c <= (int)t.Columns.Count; c++)
+                            list.Add(t.Cell(r, c).Shape.TextFrame2.TextRange);
+                }
+                else if ((int)sh.HasTextFrame == -1)
+                {
+                    list.Add(sh.TextFrame2.TextRange);
+                }
+            }
+            catch { }
+            return list;
+        }
+    }
+}
