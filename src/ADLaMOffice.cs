@@ -36,18 +36,7 @@ namespace AdlamOffice
 			AdlamText.TryParseNumber(pText.Substring(0, pNumLen), out prev);
 			int next = (int)prev + 1;
 			char mark = pText[pNumLen];
-			later(() =>
-			{
-				dynamic res = ((dynamic)Selection()).Next(6);
-				if (res == null) return;
-				dynamic p = ((dynamic)((dynamic)Selection()).ShapeRange.TextFrame2).TextRange.Paragraphs((int)((dynamic)res.TextRange.Start));
-				double ignore;
-				if ((int)((dynamic)p.Type) == 3 &&
-				    AdlamText.TryParseNumber((string)((dynamic)((dynamic)p.Range(1, 2)).Text), out ignore))
-				{
-					((dynamic)p.Range(1, 1)).Text = AdlamText.ToAdlamDigits(next) + mark;
-				}
-			});
+			later(() => ContinueListNumbering(next, mark));
 			return false;
 		}
 	}

@@ -517,7 +517,7 @@ namespace AdlamOffice
             catch (Exception e) { Log.Error("OnFontChange", e); }
         }
 
-        private static bool FontInstalled(string name)
+        internal static bool FontInstalled(string name)
         {
             try
             {

@@ -1,7 +1,4 @@
-using appPowerPoint = Microsoft.Office.Interop.PowerPoint.Application;
 using Point = System.Drawing.Point;
-using Office = Microsoft.Office.Core;
-using PP = Microsoft.Office.Interop.PowerPoint;
 
 
 namespace AdlamOffice
@@ -17,16 +14,16 @@ namespace AdlamOffice
             {
                 try
                 {
-                    slide.HeadersFooters.SlideNumber.Visible = (int)Office.MsoTriState.msoTrue;
+                    slide.HeadersFooters.SlideNumber.Visible = msoTrue;
                 }
                 catch
                 {
                 }
-                this.StyleSlideNumber(slide.Shapes);
+                StyleSlideNumber(slide.Shapes);
             }
             try
             {
-                this.StyleSlideNumber(presentation.SlideMaster.Shapes);
+                StyleSlideNumber(presentation.SlideMaster.Shapes);
             }
             catch
             {
@@ -35,7 +32,7 @@ namespace AdlamOffice
             {
                 foreach (dynamic customLayout in presentation.SlideMaster.CustomLayouts)
                 {
-                    this.StyleSlideNumber(customLayout.Shapes);
+                    StyleSlideNumber(customLayout.Shapes);
                 }
                 
             }

@@ -2,10 +2,8 @@ using System;
 
 namespace AdlamOffice
 {
-    public class WordFeatures
+    public partial class WordFeatures
     {
-        private readonly dynamic app; // Word Application (COM object)
-
         // Range of the selection, or of the word at the cursor when nothing is selected
         private dynamic TargetRange()
         {

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 namespace AdlamOffice
 {
 	//==========
-	public class WordFeatures
+	public partial class WordFeatures
 	{
 		//----------
 		// Strips the Word-inherent trailing empty paragraph (the last paragraph

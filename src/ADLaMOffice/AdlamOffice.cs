@@ -1,24 +1,11 @@
-using Microsoft.Office.Tools.Excel;
 using System;
 using static AdlamOffice.AdlamText;
-using static AdlamOffice.AdlamText.Cell;
 using System.Windows.Forms;
 using System.Linq;
 using System.Security.Policy;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.VisualBasic;
-using Word = Microsoft.Office.Interop.Word;
-using Excel = Microsoft.Office.Interop.Excel;
-using PowerPoint = Microsoft.Office.Interop.PowerPoint;
-using Office = Microsoft.Office.Core;
-using System.Web.UI.WebControls;
-using System.Windows.Markup;
-using System.Windows;
-using Microsoft.Office.Interop.Excel;
 using System.Linq.Expressions;
-using Microsoft.Office.Interop.Word;
-using Microsoft.Office.Interop.PowerPoint;
-using WordFind;
 using System.Runtime.CompilerServices;
 using Microsoft.CSharp.RuntimeBinder;
 

@@ -5,8 +5,6 @@ namespace AdlamOffice
     /// <summary>Word-level list helpers working on the active document through late-bound COM calls.</summary>
     public partial class WordFeatures
     {
-        private readonly dynamic app;
-
         /// <summary>Strip right-to-left override and pop-directional-formatting marks.</summary>
         private static string Plain(string s)
         {
@@ -31,7 +29,7 @@ namespace AdlamOffice
                     string text = d.Range.Text ?? string.Empty;
                     int digits = AdlamText.ListPrefixDigitLength(text);
                     if (digits == 0) continue; // fast path: not an Adlam-numeral list paragraph at all
-                    dynamic prefixRange = this.PrefixRange(d, text.Substring(0, digits + 2));
+                    dynamic prefixRange = PrefixRange(d, text.Substring(0, digits + 2));
                     if (prefixRange != null) prefixRange.Delete();
                 }
                 try

@@ -4,20 +4,40 @@ namespace AdlamOffice
 {
     public partial class PowerPointFeatures
     {
+        // Types a number and the mark before each non-blank paragraph of the selected text,
+        // counting from 1, then renumbers the items that follow.
+        public void NumberedList(char mark)
+        {
+            foreach (dynamic textRange in SelectedTexts(true))
+            {
+                dynamic shape = TextOfShapeOf(textRange) ?? textRange;
+                int start = ParagraphIndex(shape, (int)textRange.Start);
+                int end = ParagraphIndex(shape, (int)textRange.Start + Math.Max(0, (int)textRange.Length - 1));
+                int number = 0;
+                for (int i = start; i <= end; i++)
+                {
+                    dynamic para = shape.Paragraphs(i, 1);
+                    if (((string)para.Text).Trim(new char[] { '\r', '\n', ' ', '\t', '\v' }).Length > 0)
+                        SetPrefix(para, ++number, mark);
+                }
+            }
+            Renumber();
+        }
+
         public void Renumber()
         {
             foreach (dynamic aShape in this.SelectedTexts(true))
             {
-                var aTextRange = this.TextOfShapeOf(aShape) ?? aShape;
+                var aTextRange = TextOfShapeOf(aShape) ?? aShape;
                 int count = aTextRange.Paragraphs.Count;
                 int number = 0;
                 for (int i = 1; i <= count; i++)
                 {
-                    if (this.HasPrefix(aTextRange, i))
+                    if (HasPrefix(aTextRange, i))
                     {
                         var paragraph = aTextRange.Paragraphs(i, 1);
                         string text = paragraph.Text;
-                        this.SetPrefix(paragraph, ++number, text[AdlamText.ListPrefixDigitLength(text + " ")]);
+                        SetPrefix(paragraph, ++number, text[AdlamText.ListPrefixDigitLength(text + " ")]);
                     }
                     else if (((string)aTextRange.Paragraphs(i, 1).Text).Trim(new char[] { '\r', '\n', ' ', '\t', '\v' }).Length > 0)
                     {

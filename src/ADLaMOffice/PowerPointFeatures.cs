@@ -11,17 +11,17 @@ namespace AdlamOffice
         const int msoTrue = -1, msoFalse = 0;
         const int SelText = 3, SelShapes = 2;
         const int PhSlideNumber = 13;
-        readonly object app;
+        readonly dynamic app;
         readonly HashSet<string> applied = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         string lastShape = string.Empty, lastFixKey = string.Empty;
         public PowerPointFeatures(object application) { app = application; }
 
-        object ActivePresentation()
+        dynamic ActivePresentation()
         {
             try { return (((dynamic)app).Presentations.Count > 0) ? ((dynamic)app).ActivePresentation : null; }
             catch { return null; }
         }
-        object Selection()
+        dynamic Selection()
         {
             try { return ((dynamic)app).ActiveWindow.Selection; } catch { return null; }
         }
@@ -51,10 +51,7 @@ namespace AdlamOffice
         {
             for (int i = 1; i <= Convert.ToInt32(shapes.Count); i++)
             {
-                dynamic shape = shapes[i];
-                yield return shape;
-                int id; try { id = Convert.ToInt32(shape.Id); } catch { continue; }
-                if (IsGro(shape)) foreach (dynamic text in ShapeTexts(shape.GroupItems)) yield return text;
+                foreach (dynamic text in ShapeText(shapes[i])) yield return text;
             }
         }
     }

@@ -25,7 +25,7 @@ namespace AdlamOffice
         // ======================================================== context ====
 
         /// <summary>Null when no document is open - prevents a COM crash.</summary>
-        private object ActiveDocOrNull()
+        private dynamic ActiveDocOrNull()
         {
             try
             {

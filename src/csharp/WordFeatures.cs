@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace AdlamOffice
 {
-    public class WordFeatures
+    public partial class WordFeatures
     {
         // Returns a copy of the range that starts where p starts and holds exactly the given text.
         // The length is tried first in UTF-16 units, then in code points.

@@ -8,7 +8,7 @@ namespace AdlamOffice
 {
     public partial class PowerPointFeatures
     {
-        private List<object> SelectedTexts(bool wholeShapeIfCursor)
+        private List<object> SelectedTexts(bool acceptWhole)
         {
             List<object> texts = new List<object>();
             dynamic sel = Selection();
@@ -19,7 +19,7 @@ namespace AdlamOffice
             if (st == pptSelectionText)
             {
                 dynamic tr = sel.TextRange2;
-                if ((int)tr.Length == 0 && wholeShapeIfCursor)
+                if ((int)tr.Length == 0 && acceptWhole)
                 {
                     try { foreach (dynamic sh in sel.ShapeRange) { texts.AddRange(ShapeText(sh)); } }
                     catch { texts.Add(tr); }

@@ -5,9 +5,6 @@ namespace AdlamOffice
 {
     public partial class PowerPointFeatures
     {
-        // msoPlaceholderSlideNumber
-        private const int PhSlideNumber = 13;
-
         // Style every slide-number placeholder in the given shapes collection so it
         // shows in Adlam: right-to-left paragraph direction, a leading
         // right-to-left override mark and the digit font.

@@ -6,8 +6,6 @@ namespace AdlamOffice
 {
     public partial class WordFeatures
     {
-        private readonly dynamic app;
-
         public void TypeDigit(int d) => app.Selection.TypeText(AdlamText.FromCodePoint(0x1E950 + d));
 
         private static string Esc(string s) => s.Replace("&", "&amp;")

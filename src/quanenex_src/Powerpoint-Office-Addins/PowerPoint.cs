@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Microsoft.Office.Core;
-using Microsoft.Office.Interop.PowerPoint;
-using Excel = Microsoft.Office.Interop.Excel;
-using PowerPoint = Microsoft.Office.Interop.PowerPoint;
 
 namespace AdlamOffice
 {
