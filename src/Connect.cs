@@ -282,13 +282,13 @@ namespace AdlamOffice
             if (forWord)
             {
                 r.Append(Group("grpNumbers",
-                    "<menu id=\"pageNum\"" + L + " imageMso=\"HeaderFooterPageNumberInsert\" size=\"large\">" +
+                    "<menu id=\"pageNum" + L + " imageMso=\"HeaderFooterPageNumberInsert\" size=\"large\">" +
                     MenuBtn("pageNumFooter", "HeaderFooterPageNumberInsert") +
                     MenuBtn("pageXofYFooter", "HeaderFooterPageNumberInsert") +
                     MenuBtn("pageNumHeader", "HeaderFooterPageNumberInsert") +
                     MenuBtn("pageNumHere", "HeaderFooterPageNumberInsert") + "</menu>" +
                     Drop("pageFont", "Noto Sans Adlam  ") +
-                    "<menu id=\"list\"" + L + " imageMso=\"Numbering\" size=\"large\">" +
+                    "<menu id=\"list" + L + " imageMso=\"Numbering\" size=\"large\">" +
                     MenuBtn("listDot", "Numbering") + MenuBtn("listParen", "Numbering") +
                     MenuBtn("listMulti", "Numbering") + MenuBtn("listNone", "Numbering") + "</menu>" +
                     Btn("renumber", "Refresh", false) +
@@ -341,7 +341,7 @@ namespace AdlamOffice
             r.Append(Group("grpNumbers",
                 Btn("slideNum", "HeaderFooterPageNumberInsert", true) +
                 Drop("pageFont", "Noto Sans Adlam  ") +
-                "<menu id=\"list\"" + L + " imageMso=\"Numbering\" size=\"large\">" +
+                "<menu id=\"list" + L + " imageMso=\"Numbering\" size=\"large\">" +
                 MenuBtn("listDot", "Numbering") + MenuBtn("listParen", "Numbering") +
                 MenuBtn("listNone", "Numbering") + "</menu>" +
                 Btn("renumber", "Refresh", false)));
