@@ -30,7 +30,7 @@ namespace OfficeStandIn
     public static class Selecting
     {
         // @N or @N-M (UTF-16 positions), TEXT (its first occurrence), TEXT| (the cursor after it),
-        // |TEXT (the cursor before it).
+        // |TEXT (the cursor before it), FROM...TO (from one text to the end of the next).
         public static void Resolve(string text, string spec, out int start, out int end)
         {
             if (spec.StartsWith("@"))
@@ -38,6 +38,16 @@ namespace OfficeStandIn
                 string[] nums = spec.Substring(1).Split('-');
                 start = int.Parse(nums[0]);
                 end = nums.Length > 1 ? int.Parse(nums[1]) : start;
+                return;
+            }
+            int dots = spec.IndexOf("...", StringComparison.Ordinal);
+            if (dots > 0)
+            {
+                int e;
+                Resolve(text, spec.Substring(0, dots), out start, out e);
+                end = text.IndexOf(spec.Substring(dots + 3), start, StringComparison.Ordinal);
+                if (end < 0) throw new ArgumentException("Not in the text: " + spec.Substring(dots + 3));
+                end += spec.Length - dots - 3;
                 return;
             }
             bool after = spec.EndsWith("|"), before = spec.StartsWith("|");

@@ -1,6 +1,6 @@
 // Stand-in for Microsoft Word's object model, held in memory: the members that the ADLaM add-in
-// calls, under Word's names, doing to one in-memory document what Word does to a real one in
-// the plainest way. Not Word: no layout, one page, no undo.
+// calls, under Word's names, doing to in-memory documents what Word does to real ones in the
+// plainest way. Not Word: no layout, every document is one page, no undo.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,19 +9,23 @@ using System.Text;
 
 namespace OfficeStandIn.Word
 {
-    // The formatting that a character carries; a paragraph's direction sits on its mark.
+    // The formatting that a character carries; a paragraph's own sits on its mark.
     public class CharFormat
     {
         public string Name = "Calibri", NameAscii = "Calibri", NameOther = "Calibri", NameBi = "Arial";
-        public int ReadingOrder = 1;   // wdReadingOrderLtr; 0 is right-to-left
         public bool RtlRun;
+        public int ReadingOrder = 1;   // wdReadingOrderLtr; 0 is right-to-left
+        public string Style = "Normal";
+        public int Indent;
+        public ListTemplate List;
+        public int ListLevel;
 
         public CharFormat Copy() { return (CharFormat)MemberwiseClone(); }
     }
 
     public class Application : IHostApplication
     {
-        public Application() { Documents = new Documents(this); }
+        public Application() { Documents = new Documents(); }
 
         public string Name { get { return "Microsoft Word"; } }
         public Documents Documents { get; private set; }
@@ -36,15 +40,25 @@ namespace OfficeStandIn.Word
         public Selection Selection { get { return ActiveDocument.Selection; } }
         public bool ScreenUpdating { get; set; } = true;
         public UndoRecord UndoRecord { get; } = new UndoRecord();
+        public Template NormalTemplate { get; } = new Template();
 
         // The host's side: Word's document window, typing at the selection, and printing.
         public string WindowClass { get { return "_WwG"; } }
         public void TypeKey(string text) { Selection.TypeText(text); }
 
-        // One paragraph a line; the new document becomes the active one.
+        // One paragraph a line, "#1 " to "#3 " at its start marking a heading; the new document,
+        // made from the Normal template, becomes the active one.
         public void Open(string fullName, string[] lines)
         {
-            Documents.Add(new Document(fullName, string.Join("\r", lines) + "\r"));
+            Func<string, bool> heading = l => l.Length > 2 && l[0] == '#' && l[1] >= '1' && l[1] <= '3' && l[2] == ' ';
+            Document doc = NormalTemplate.New(fullName, string.Concat(lines.Select(l => (heading(l) ? l.Substring(3) : l) + "\r")));
+            int mark = -1;
+            foreach (string l in lines)
+            {
+                mark = doc.text.ToString().IndexOf('\r', mark + 1);
+                if (heading(l)) doc.formats[mark].Style = "Heading " + l[1];
+            }
+            Documents.Add(doc);
         }
 
         public void Select(string spec)
@@ -58,6 +72,7 @@ namespace OfficeStandIn.Word
         {
             StringBuilder sb = new StringBuilder();
             foreach (Document doc in Documents) doc.Print(sb);
+            sb.Append("== Normal template: ").Append(NormalTemplate.Describe()).Append('\n');
             return sb.ToString();
         }
     }
@@ -72,9 +87,7 @@ namespace OfficeStandIn.Word
     public class Documents : IEnumerable
     {
         private readonly List<Document> list = new List<Document>();
-        private readonly Application app;
 
-        internal Documents(Application app) { this.app = app; }
         internal Document Active { get { return list[list.Count - 1]; } }
         internal void Add(Document doc) { list.Add(doc); }
 
@@ -83,31 +96,28 @@ namespace OfficeStandIn.Word
         public IEnumerator GetEnumerator() { return list.ToList().GetEnumerator(); }
     }
 
-    public class Document
+    // One run of text: a document's body, a header or a footer. Its text lives in one string,
+    // each character with its format; ranges on it are live.
+    public class Story
     {
         internal readonly StringBuilder text;
         internal readonly List<CharFormat> formats = new List<CharFormat>();
+        internal readonly List<Field> fields = new List<Field>();
         private readonly List<WeakReference> live = new List<WeakReference>();
+        internal readonly Document owner;
+        internal Story next;   // the same story in the next section
 
-        public Document(string fullName, string content)
+        internal Story(Document owner, string content, CharFormat format)
         {
-            FullName = fullName;
-            Name = System.IO.Path.GetFileName(fullName);
+            this.owner = owner ?? (Document)this;
             text = new StringBuilder(content);
-            for (int i = 0; i < content.Length; i++) formats.Add(Styles.Normal.Format.Copy());
-            Selection = new Selection(this);
+            for (int i = 0; i < content.Length; i++) formats.Add(format.Copy());
         }
-
-        public string FullName { get; private set; }
-        public string Name { get; private set; }
-        public Selection Selection { get; private set; }
-        public Styles Styles { get; } = new Styles();
-        public List<Section> Sections { get; } = new List<Section> { new Section() };
-        public List<Table> Tables { get; } = new List<Table>();
 
         public Range Content { get { return new Range(this, 0, text.Length); } }
         public Range Range(int Start, int End) { return new Range(this, Start, End); }
         public Paragraphs Paragraphs { get { return Content.Paragraphs; } }
+        public Fields Fields { get { return Content.Fields; } }
 
         internal void Track(Range r)
         {
@@ -115,16 +125,23 @@ namespace OfficeStandIn.Word
             live.Add(new WeakReference(r));
         }
 
-        // Replaces [s, e) with t. Live ranges move with edits before them and grow with text
-        // inserted into them; a range ending where text is inserted does not take it in.
-        internal void Replace(int s, int e, string t)
+        // Replaces [s, e) with t, in the format given or the one of the text it joins. Live
+        // ranges move with edits before them and grow with text inserted into them; a range
+        // ending where text is inserted does not take it in.
+        internal void Replace(int s, int e, string t, CharFormat format = null)
         {
-            CharFormat like = formats.Count == 0 ? Styles.Normal.Format : formats[Math.Max(0, Math.Min(s == e ? s - 1 : s, formats.Count - 1))];
+            if (e == text.Length && e > s && !t.EndsWith("\r")) e--;   // the last paragraph mark stays
+            CharFormat like = format ?? (formats.Count == 0 ? owner.Styles.Normal.Format : formats[Math.Max(0, Math.Min(s == e ? s - 1 : s, formats.Count - 1))]);
             int mark = text.ToString().IndexOf('\r', e);
-            int order = mark >= 0 ? formats[mark].ReadingOrder : like.ReadingOrder;
+            CharFormat para = mark >= 0 ? formats[mark] : like;
             text.Remove(s, e - s).Insert(s, t);
             formats.RemoveRange(s, e - s);
-            formats.InsertRange(s, t.Select(c => { CharFormat f = like.Copy(); if (c == '\r') f.ReadingOrder = order; return f; }));
+            formats.InsertRange(s, t.Select(c =>
+            {
+                CharFormat f = like.Copy();
+                if (c == '\r') { f = para.Copy(); f.Name = like.Name; f.NameAscii = like.NameAscii; f.NameOther = like.NameOther; f.NameBi = like.NameBi; }
+                return f;
+            }));
             int delta = t.Length - (e - s);
             foreach (WeakReference w in live)
             {
@@ -137,6 +154,16 @@ namespace OfficeStandIn.Word
             }
         }
 
+        // Fields whose results stand in deleted text go with it, nested ones too.
+        internal void RemoveFields(int s, int e)
+        {
+            fields.RemoveAll(f =>
+            {
+                while (f.parent != null) f = f.parent;
+                return f.resultRange.start >= s && f.resultRange.end <= e && f.resultRange.start < e;
+            });
+        }
+
         // The paragraph around a position: its start and its end past the mark.
         internal void ParagraphAt(int pos, out int start, out int end)
         {
@@ -147,16 +174,15 @@ namespace OfficeStandIn.Word
             end = mark < 0 ? s.Length : mark + 1;
         }
 
-        internal void Print(StringBuilder sb)
+        internal void Print(StringBuilder sb, string indent)
         {
-            sb.Append("== ").Append(Name).Append(": Normal ").Append(Styles.Normal.Describe())
-              .Append(", sections ").Append(string.Join(" ", Sections.Select(x => x.PageSetup.SectionDirection == 0 ? "rtl" : "ltr")))
-              .Append(", tables ").Append(string.Join(" ", Tables.Select(x => x.TableDirection == 0 ? "rtl" : "ltr")))
-              .Append('\n');
             foreach (Paragraph p in Paragraphs)
             {
                 Range r = p.Range;
-                sb.Append(formats[r.End - 1].ReadingOrder == 0 ? "rtl | " : "ltr | ");
+                CharFormat mark = formats[r.End - 1];
+                sb.Append(indent).Append(mark.ReadingOrder == 0 ? "rtl" : "ltr").Append(mark.Indent > 0 ? " +" + mark.Indent : "")
+                  .Append(mark.Style != "Normal" ? " " + mark.Style : "").Append(" | ");
+                if (mark.List != null) sb.Append('[').Append(r.ListFormat.ListString).Append("] ");
                 string font = null;
                 for (int i = r.Start; i < r.End - 1; i++)
                 {
@@ -189,19 +215,111 @@ namespace OfficeStandIn.Word
         }
     }
 
+    public class Document : Story
+    {
+        internal Document(string fullName, string content, CharFormat normal) : base(null, content, normal)
+        {
+            FullName = fullName;
+            Name = System.IO.Path.GetFileName(fullName);
+            Styles.Normal.Format = normal.Copy();
+            Sections = new List<Section> { new Section(this, 1) };
+            Selection = new Selection(this);
+            TablesOfContents = new TablesOfContents(this);
+        }
+
+        public string FullName { get; private set; }
+        public string Name { get; private set; }
+        public Selection Selection { get; private set; }
+        public Styles Styles { get; } = new Styles();
+        public List<Section> Sections { get; private set; }
+        public List<Table> Tables { get; } = new List<Table>();
+        public ListTemplates ListTemplates { get; } = new ListTemplates();
+        public TablesOfContents TablesOfContents { get; private set; }
+        public Window ActiveWindow { get; } = new Window();
+        internal Template template;
+
+        // The body, then the first of each header and footer; NextStoryRange leads on.
+        public IEnumerable StoryRanges
+        {
+            get
+            {
+                List<Range> stories = new List<Range> { Content };
+                foreach (HeaderFooter hf in Sections[0].Headers.All.Concat(Sections[0].Footers.All))
+                    if (hf.Exists) stories.Add(hf.Range);
+                return stories;
+            }
+        }
+
+        public void Save() { if (template != null) template.Keep(this); }
+        public void Close() { }
+
+        internal void Print(StringBuilder sb)
+        {
+            sb.Append("== ").Append(Name).Append(": Normal ").Append(Styles.Normal.Describe())
+              .Append(", sections ").Append(string.Join(" ", Sections.Select(x => x.PageSetup.SectionDirection == 0 ? "rtl" : "ltr")))
+              .Append(", tables ").Append(string.Join(" ", Tables.Select(x => x.TableDirection == 0 ? "rtl" : "ltr")))
+              .Append('\n');
+            foreach (Section section in Sections)
+                foreach (HeaderFooter hf in section.Headers.All.Concat(section.Footers.All))
+                    if (hf.Exists && hf.Range.Text != "\r") hf.story.Print(sb, hf.Kind + " " + hf.Index + ": ");
+            Print(sb, string.Empty);
+        }
+    }
+
+    public class Window
+    {
+        public View View { get; } = new View();
+    }
+
+    public class View
+    {
+        public bool ShowFieldCodes { get; set; }
+    }
+
+    // The Normal template: new documents take its Normal style and section direction; a copy
+    // opened as a document gives them back when saved.
+    public class Template
+    {
+        private CharFormat normal = new CharFormat();
+        private int sectionDirection = 1;
+
+        internal Document New(string fullName, string content)
+        {
+            Document doc = new Document(fullName, content, normal);
+            doc.Sections[0].PageSetup.SectionDirection = sectionDirection;
+            return doc;
+        }
+
+        public Document OpenAsDocument()
+        {
+            Document doc = New("Normal.dotm", "\r");
+            doc.template = this;
+            return doc;
+        }
+
+        internal void Keep(Document doc)
+        {
+            normal = doc.Styles.Normal.Format.Copy();
+            sectionDirection = doc.Sections[0].PageSetup.SectionDirection;
+        }
+
+        internal string Describe()
+        {
+            return Story.Describe(normal) + (normal.ReadingOrder == 0 ? " rtl" : " ltr") + ", sections " + (sectionDirection == 0 ? "rtl" : "ltr");
+        }
+    }
+
     public class Style
     {
-        internal readonly CharFormat Format = new CharFormat();
-        public Style(string name) { NameLocal = name; }
-        public string NameLocal { get; private set; }
+        internal CharFormat Format = new CharFormat();
         public Font Font { get { return new Font(new[] { Format }); } }
         public ParagraphFormat ParagraphFormat { get { return new ParagraphFormat(new[] { Format }); } }
-        internal string Describe() { return Document.Describe(Format) + (Format.ReadingOrder == 0 ? " rtl" : " ltr"); }
+        internal string Describe() { return Story.Describe(Format) + (Format.ReadingOrder == 0 ? " rtl" : " ltr"); }
     }
 
     public class Styles
     {
-        internal readonly Style Normal = new Style("Normal");
+        internal readonly Style Normal = new Style();
         // -1 is wdStyleNormal.
         public Style Item(object Index)
         {
@@ -212,12 +330,55 @@ namespace OfficeStandIn.Word
 
     public class Section
     {
+        internal Section(Document doc, int index)
+        {
+            Index = index;
+            Headers = new HeadersFooters(doc, "header");
+            Footers = new HeadersFooters(doc, "footer");
+        }
+
+        public int Index { get; private set; }
         public PageSetup PageSetup { get; } = new PageSetup();
+        public HeadersFooters Headers { get; private set; }
+        public HeadersFooters Footers { get; private set; }
     }
 
     public class PageSetup
     {
         public int SectionDirection { get; set; } = 1;   // wdSectionDirectionLtr; 0 is right-to-left
+    }
+
+    // Item 1 is the primary header or footer, 2 the first page's, 3 the even pages'; only the
+    // primary one exists until a document asks for the others.
+    public class HeadersFooters
+    {
+        internal readonly HeaderFooter[] All;
+
+        internal HeadersFooters(Document doc, string kind)
+        {
+            All = Enumerable.Range(1, 3).Select(i => new HeaderFooter(doc, kind, i)).ToArray();
+        }
+
+        public HeaderFooter Item(int Index) { return All[Index - 1]; }
+    }
+
+    public class HeaderFooter
+    {
+        internal readonly Story story;
+        internal readonly string Kind;
+
+        internal HeaderFooter(Document doc, string kind, int index)
+        {
+            Kind = kind;
+            Index = index;
+            story = new Story(doc, "\r", doc.Styles.Normal.Format);
+            Exists = index == 1;
+        }
+
+        public int Index { get; private set; }
+        public bool Exists { get; set; }
+        public bool LinkToPrevious { get; set; } = true;
+        public Range Range { get { return story.Content; } }
     }
 
     public class Table

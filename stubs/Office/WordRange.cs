@@ -10,14 +10,14 @@ namespace OfficeStandIn.Word
 {
     public class Range
     {
-        internal readonly Document doc;
+        internal readonly Story story;
         internal int start, end;
 
-        internal Range(Document doc, int start, int end)
+        internal Range(Story story, int start, int end)
         {
-            this.doc = doc;
+            this.story = story;
             SetRange(start, end);
-            doc.Track(this);
+            story.Track(this);
         }
 
         public int Start { get { return start; } set { SetRange(value, Math.Max(value, end)); } }
@@ -25,21 +25,22 @@ namespace OfficeStandIn.Word
 
         public string Text
         {
-            get { return doc.text.ToString(start, end - start); }
+            get { return story.text.ToString(start, end - start); }
             set
             {
                 int s = start;
-                doc.Replace(start, end, value ?? string.Empty);
+                story.RemoveFields(start, end);
+                story.Replace(start, end, value ?? string.Empty);
                 SetRange(s, s + (value ?? string.Empty).Length);
             }
         }
 
-        public Range Duplicate { get { return new Range(doc, start, end); } }
+        public Range Duplicate { get { return new Range(story, start, end); } }
 
         public void SetRange(int Start, int End)
         {
-            start = Math.Max(0, Math.Min(Start, doc.text.Length));
-            end = Math.Max(start, Math.Min(End, doc.text.Length));
+            start = Math.Max(0, Math.Min(Start, story.text.Length));
+            end = Math.Max(start, Math.Min(End, story.text.Length));
         }
 
         // Unit 2 is wdWord: the word around the range, with its trailing spaces.
@@ -47,7 +48,7 @@ namespace OfficeStandIn.Word
         {
             if (Unit != 2) throw new NotSupportedException("Expand unit " + Unit);
             // At a paragraph's end the cursor belongs to the word before it.
-            int at = start > 0 && doc.text[start] == '\r' ? start - 1 : start;
+            int at = start > 0 && story.text[start] == '\r' ? start - 1 : start;
             foreach (Range w in WordRanges(at, at))
             {
                 int before = end - start;
@@ -57,21 +58,48 @@ namespace OfficeStandIn.Word
             return 0;
         }
 
-        public void Select() { doc.Selection.SetRange(start, end); }
+        public void Select() { story.owner.Selection.SetRange(start, end); }
 
         public void InsertBefore(string Text)
         {
             int s = start, e = end;
-            doc.Replace(s, s, Text);
+            story.Replace(s, s, Text);
             SetRange(s, e + Text.Length);
         }
 
         public void Delete() { Text = string.Empty; }
 
         public Find Find { get { return new Find(this); } }
-        public Paragraphs Paragraphs { get { return new Paragraphs(doc, start, end); } }
+        public Characters Characters { get { return new Characters(this); } }
+        public ListFormat ListFormat { get { return new ListFormat(this); } }
+
+        // One section: no story follows.
+        public Range NextStoryRange { get { return null; } }
+
+        // The fields whose outermost field's result lies in the range, nested ones included.
+        public Fields Fields
+        {
+            get
+            {
+                return new Fields(story, story.fields.Where(f =>
+                {
+                    Field o = f;
+                    while (o.parent != null) o = o.parent;
+                    return o.resultRange.start >= start && o.resultRange.end <= end;
+                }));
+            }
+        }
+
+        // The fragment's text and fields take the range's place; the range then holds them.
+        public void InsertXML(string XML)
+        {
+            int s = start;
+            Text = string.Empty;
+            SetRange(s, Fields.Insert(story, s, XML));
+        }
+        public Paragraphs Paragraphs { get { return new Paragraphs(story, start, end); } }
         public IEnumerable Words { get { return WordRanges(start, end); } }
-        public Font Font { get { return new Font(doc.formats.Skip(start).Take(end - start).ToList()); } }
+        public Font Font { get { return new Font(story.formats.Skip(start).Take(end - start).ToList()); } }
         public ParagraphFormat ParagraphFormat { get { return new ParagraphFormat(Paragraphs.Marks()); } }
 
         // 0 wdLowerCase, 1 wdUpperCase, 2 wdTitleWord, 4 wdTitleSentence; Latin letters only.
@@ -98,7 +126,7 @@ namespace OfficeStandIn.Word
                     }
                 }
                 for (int i = 0; i < c.Length; i++)
-                    if (c[i] != s[i]) doc.text[start + i] = c[i];
+                    if (c[i] != s[i]) story.text[start + i] = c[i];
             }
         }
 
@@ -106,7 +134,7 @@ namespace OfficeStandIn.Word
         // spaces that follow it; a paragraph mark stands alone.
         internal IEnumerable WordRanges(int from, int to)
         {
-            string s = doc.text.ToString();
+            string s = story.text.ToString();
             List<Range> words = new List<Range>();
             int i = 0;
             while (i < s.Length)
@@ -116,7 +144,7 @@ namespace OfficeStandIn.Word
                 else i += char.IsHighSurrogate(s[i]) && i + 1 < s.Length ? 2 : 1;
                 if (s[b] != '\r') while (i < s.Length && s[i] == ' ') i++;
                 if (from == to ? b <= from && from < i : b < to && i > from)
-                    words.Add(from == to ? new Range(doc, b, i) : new Range(doc, Math.Max(b, from), Math.Min(i, to)));
+                    words.Add(from == to ? new Range(story, b, i) : new Range(story, Math.Max(b, from), Math.Min(i, to)));
             }
             return words;
         }
@@ -143,59 +171,71 @@ namespace OfficeStandIn.Word
         public void TypeText(string Text)
         {
             int s = start;
-            doc.Replace(start, end, Text);
+            story.Replace(start, end, Text);
             SetRange(s + Text.Length, s + Text.Length);
         }
 
         public void RtlPara() { ParagraphFormat.ReadingOrder = 0; }
         public void LtrPara() { ParagraphFormat.ReadingOrder = 1; }
-        public void RtlRun() { foreach (CharFormat f in doc.formats.Skip(start).Take(end - start)) f.RtlRun = true; }
+        public void RtlRun() { foreach (CharFormat f in story.formats.Skip(start).Take(end - start)) f.RtlRun = true; }
     }
 
     public class Paragraph
     {
         private readonly Range anchor;   // a live point inside the paragraph
 
-        internal Paragraph(Document doc, int at) { anchor = new Range(doc, at, at); }
+        internal Paragraph(Story story, int at) { anchor = new Range(story, at, at); }
 
         public Range Range
         {
             get
             {
                 int s, e;
-                anchor.doc.ParagraphAt(anchor.start, out s, out e);
-                return new Range(anchor.doc, s, e);
+                anchor.story.ParagraphAt(anchor.start, out s, out e);
+                return new Range(anchor.story, s, e);
             }
         }
+
+        public void Indent() { Mark().Indent++; }
+        public void Outdent() { CharFormat m = Mark(); m.Indent = Math.Max(0, m.Indent - 1); }
+
+        private CharFormat Mark() { Range r = Range; return r.story.formats[r.End - 1]; }
 
         public Paragraph Next()
         {
             int e = Range.End;
-            return e < anchor.doc.text.Length ? new Paragraph(anchor.doc, e) : null;
+            return e < anchor.story.text.Length ? new Paragraph(anchor.story, e) : null;
         }
 
         public Paragraph Previous()
         {
             int s = Range.Start, ps, pe;
             if (s == 0) return null;
-            anchor.doc.ParagraphAt(s - 1, out ps, out pe);
-            return new Paragraph(anchor.doc, ps);
+            anchor.story.ParagraphAt(s - 1, out ps, out pe);
+            return new Paragraph(anchor.story, ps);
         }
+    }
+
+    public class Characters
+    {
+        private readonly Range range;
+        internal Characters(Range range) { this.range = range; }
+        public Range First { get { return new Range(range.story, range.start, range.start + (char.IsHighSurrogate(range.story.text[range.start]) ? 2 : 1)); } }
     }
 
     public class Paragraphs : IEnumerable
     {
         private readonly List<Paragraph> list = new List<Paragraph>();
 
-        internal Paragraphs(Document doc, int start, int end)
+        internal Paragraphs(Story story, int start, int end)
         {
             int s, e;
-            doc.ParagraphAt(start, out s, out e);
-            list.Add(new Paragraph(doc, s));
-            while (e < end && e < doc.text.Length)
+            story.ParagraphAt(start, out s, out e);
+            list.Add(new Paragraph(story, s));
+            while (e < end && e < story.text.Length)
             {
-                list.Add(new Paragraph(doc, e));
-                doc.ParagraphAt(e, out s, out e);
+                list.Add(new Paragraph(story, e));
+                story.ParagraphAt(e, out s, out e);
             }
         }
 
@@ -207,7 +247,7 @@ namespace OfficeStandIn.Word
 
         internal List<CharFormat> Marks()
         {
-            return list.Select(p => { Range r = p.Range; return r.doc.formats[r.End - 1]; }).ToList();
+            return list.Select(p => { Range r = p.Range; return r.story.formats[r.End - 1]; }).ToList();
         }
     }
 
@@ -274,11 +314,11 @@ namespace OfficeStandIn.Word
             int pos = range.Start;
             while (true)
             {
-                int i = pos > range.End ? -1 : range.doc.text.ToString().IndexOf(Text, pos, range.End - pos, StringComparison.Ordinal);
+                int i = pos > range.End ? -1 : range.story.text.ToString().IndexOf(Text, pos, range.End - pos, StringComparison.Ordinal);
                 if (i < 0) return found;
                 found = true;
                 if (Replace == 0) { range.SetRange(i, i + Text.Length); return true; }
-                new Range(range.doc, i, i + Text.Length).Text = Replacement.Text;
+                new Range(range.story, i, i + Text.Length).Text = Replacement.Text;
                 pos = i + Replacement.Text.Length;
                 if (Replace == 1) return true;
             }
