@@ -171,15 +171,21 @@ namespace OfficeStandIn
             }
         }
 
-        // Enter, Shift+Enter, Tab, Shift+Tab, Num0 to Num9.
+        // Enter, Tab, Num0 to Num9, after Shift+, Ctrl+ or Alt+ held down. Shift+Enter types
+        // a line break; a key with Ctrl or Alt is a shortcut, which types nothing.
         public void Key(string name)
         {
-            bool shift = name.StartsWith("Shift+");
-            string key = shift ? name.Substring(6) : name;
-            if (key == "Enter") Press(13, shift, "\r");
-            else if (key == "Tab") Press(9, shift, "\t");
-            else if (key.StartsWith("Num") && key.Length == 4 && char.IsDigit(key[3])) Press(96 + key[3] - '0', shift, key.Substring(3));
-            else throw new ArgumentException("Unknown key " + name);
+            string[] prefixes = { "Shift+", "Ctrl+", "Alt+" };
+            int[] held = { 0x10, 0x11, 0x12 };
+            bool[] down = new bool[3];
+            for (int i = 0; i < 3; i++)
+                if (name.StartsWith(prefixes[i])) { down[i] = true; name = name.Substring(prefixes[i].Length); i = -1; }
+            int vk = name == "Enter" ? 13 : name == "Tab" ? 9 : name.Length == 4 && name.StartsWith("Num") && char.IsDigit(name[3]) ? 96 + name[3] - '0' : -1;
+            if (vk < 0) throw new ArgumentException("Unknown key " + name);
+            string typed = down[1] || down[2] ? null : vk == 13 ? (down[0] ? "\v" : "\r") : vk == 9 ? "\t" : name.Substring(3);
+            for (int i = 0; i < 3; i++) if (down[i]) StandInHold(held[i], 1);
+            Press(vk, false, typed);
+            for (int i = 0; i < 3; i++) if (down[i]) StandInHold(held[i], 0);
         }
 
         // Down through the hook; typed by the application unless swallowed; up; then the loop runs.
@@ -187,7 +193,7 @@ namespace OfficeStandIn
         {
             StandInFocusClass(Application.WindowClass);
             if (shift) StandInHold(0x10, 1);
-            if (StandInKey(vk, 1) == 0) Application.TypeKey(typed);
+            if (StandInKey(vk, 1) == 0 && typed != null) Application.TypeKey(typed);
             TypePosted();
             StandInKey(vk, 0);
             if (shift) StandInHold(0x10, 0);
