@@ -23,6 +23,7 @@ static class Program
         switch (args[0])
         {
             case "word": app = new OfficeStandIn.Word.Application(); ribbon = "Microsoft.Word.Document"; break;
+            case "powerpoint": app = new OfficeStandIn.PowerPoint.Application(); ribbon = "Microsoft.PowerPoint.Presentation"; break;
             default: Console.Error.WriteLine(Usage); return 2;
         }
         Open(app, args[1]);

@@ -12,11 +12,32 @@ namespace AdlamOffice.Tests
     {
         internal static Host Word(params string[] paragraphs)
         {
-            OfficeStandIn.Word.Application app = new OfficeStandIn.Word.Application();
-            app.Open("Doc1.docx", paragraphs);
+            return Load(new OfficeStandIn.Word.Application(), "Doc1.docx", paragraphs, "Microsoft.Word.Document");
+        }
+
+        // One slide a string, its paragraphs split by '|'.
+        internal static Host PowerPoint(params string[] slides)
+        {
+            return Load(new OfficeStandIn.PowerPoint.Application(), "Show1.pptx", slides, "Microsoft.PowerPoint.Presentation");
+        }
+
+        private static Host Load(IHostApplication app, string name, string[] lines, string ribbon)
+        {
+            app.Open(name, lines);
             Host host = new Host(app);
-            host.Load(new Connect(), "Microsoft.Word.Document");
+            host.Load(new Connect(), ribbon);
             return host;
+        }
+
+        internal static OfficeStandIn.PowerPoint.Presentation Show(this Host host)
+        {
+            return ((OfficeStandIn.PowerPoint.Application)host.Application).ActivePresentation;
+        }
+
+        // The text of a slide's first shape.
+        internal static OfficeStandIn.PowerPoint.TextRange2 Text(this Host host, int slide)
+        {
+            return host.Show().Slides[slide].Shapes[1].TextFrame2.TextRange;
         }
 
         internal static OfficeStandIn.Word.Document Doc(this Host host)

@@ -103,7 +103,7 @@ namespace OfficeStandIn.Word
         internal readonly StringBuilder text;
         internal readonly List<CharFormat> formats = new List<CharFormat>();
         internal readonly List<Field> fields = new List<Field>();
-        private readonly List<WeakReference> live = new List<WeakReference>();
+        internal readonly Spans live = new Spans();
         internal readonly Document owner;
         internal Story next;   // the same story in the next section
 
@@ -119,15 +119,8 @@ namespace OfficeStandIn.Word
         public Paragraphs Paragraphs { get { return Content.Paragraphs; } }
         public Fields Fields { get { return Content.Fields; } }
 
-        internal void Track(Range r)
-        {
-            if (live.Count > 256) live.RemoveAll(w => !w.IsAlive);
-            live.Add(new WeakReference(r));
-        }
-
-        // Replaces [s, e) with t, in the format given or the one of the text it joins. Live
-        // ranges move with edits before them and grow with text inserted into them; a range
-        // ending where text is inserted does not take it in.
+        // Replaces [s, e) with t, in the format given or the one of the text it joins; live
+        // ranges follow (Spans).
         internal void Replace(int s, int e, string t, CharFormat format = null)
         {
             if (e == text.Length && e > s && !t.EndsWith("\r")) e--;   // the last paragraph mark stays
@@ -142,16 +135,7 @@ namespace OfficeStandIn.Word
                 if (c == '\r') { f = para.Copy(); f.Name = like.Name; f.NameAscii = like.NameAscii; f.NameOther = like.NameOther; f.NameBi = like.NameBi; }
                 return f;
             }));
-            int delta = t.Length - (e - s);
-            foreach (WeakReference w in live)
-            {
-                Range r = w.Target as Range;
-                if (r == null) continue;
-                int start = r.start <= s ? r.start : (r.start >= e ? r.start + delta : s);
-                int end = r.end <= s ? r.end : (r.end >= e ? r.end + delta : s + t.Length);
-                r.start = start;
-                r.end = Math.Max(start, end);
-            }
+            live.Replaced(s, e, t.Length);
         }
 
         // Fields whose results stand in deleted text go with it, nested ones too.

@@ -8,16 +8,15 @@ using System.Linq;
 
 namespace OfficeStandIn.Word
 {
-    public class Range
+    public class Range : Span
     {
         internal readonly Story story;
-        internal int start, end;
 
         internal Range(Story story, int start, int end)
         {
             this.story = story;
             SetRange(start, end);
-            story.Track(this);
+            story.live.Track(this);
         }
 
         public int Start { get { return start; } set { SetRange(value, Math.Max(value, end)); } }
@@ -257,11 +256,7 @@ namespace OfficeStandIn.Word
         private readonly IList<CharFormat> formats;
         internal Font(IList<CharFormat> formats) { this.formats = formats; }
 
-        private string Get(Func<CharFormat, string> slot)
-        {
-            List<string> values = formats.Select(slot).Distinct().ToList();
-            return values.Count == 1 ? values[0] : string.Empty;
-        }
+        private string Get(Func<CharFormat, string> slot) { return Formats.Agreed(formats, slot, string.Empty); }
 
         public string Name { get { return Get(f => f.Name); } set { foreach (CharFormat f in formats) f.Name = value; } }
         public string NameAscii { get { return Get(f => f.NameAscii); } set { foreach (CharFormat f in formats) f.NameAscii = value; } }
@@ -277,7 +272,7 @@ namespace OfficeStandIn.Word
         // 9999999 is wdUndefined, for paragraphs that differ.
         public int ReadingOrder
         {
-            get { return marks.Select(m => m.ReadingOrder).Distinct().Count() == 1 ? marks[0].ReadingOrder : 9999999; }
+            get { return Formats.Agreed(marks, m => m.ReadingOrder, 9999999); }
             set { foreach (CharFormat m in marks) m.ReadingOrder = value; }
         }
     }
