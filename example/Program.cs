@@ -24,6 +24,7 @@ static class Program
         {
             case "word": app = new OfficeStandIn.Word.Application(); ribbon = "Microsoft.Word.Document"; break;
             case "powerpoint": app = new OfficeStandIn.PowerPoint.Application(); ribbon = "Microsoft.PowerPoint.Presentation"; break;
+            case "excel": app = new OfficeStandIn.Excel.Application(); ribbon = "Microsoft.Excel.Workbook"; break;
             default: Console.Error.WriteLine(Usage); return 2;
         }
         Open(app, args[1]);
@@ -53,7 +54,7 @@ static class Program
         {
             case "font": host.Enter("font", value); break;
             case "select": host.Application.Select(value); break;
-            case "type": host.Type(value); break;
+            case "type": host.Type(value); if (host.Application is OfficeStandIn.Excel.Application) host.Key("Enter"); break;   // an entry ends with Enter
             case "key": host.Key(value); break;
             case "open": Open(host.Application, value); break;
             case "wait": host.Pump(int.Parse(value)); break;

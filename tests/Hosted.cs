@@ -21,6 +21,19 @@ namespace AdlamOffice.Tests
             return Load(new OfficeStandIn.PowerPoint.Application(), "Show1.pptx", slides, "Microsoft.PowerPoint.Presentation");
         }
 
+        // One row a string, cells split by tabs.
+        internal static Host Excel(params string[] rows)
+        {
+            return Load(new OfficeStandIn.Excel.Application(), "Book1.xlsx", rows, "Microsoft.Excel.Workbook");
+        }
+
+        internal static object Cell(this Host host, string address)
+        {
+            OfficeStandIn.Excel.Application excel = (OfficeStandIn.Excel.Application)host.Application;
+            excel.Select(address);
+            return excel.Selection.Value2;
+        }
+
         private static Host Load(IHostApplication app, string name, string[] lines, string ribbon)
         {
             app.Open(name, lines);

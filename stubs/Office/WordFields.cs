@@ -1,8 +1,8 @@
 // Stand-in for Word's fields: Range.InsertXML reads the WordprocessingML fragment the add-in
 // builds, inserts the text of its runs and records each field (fldChar begin, separate, end
 // around instrText) with its code and result; Fields.Update works the results out again.
-// It knows the fields the add-in uses: PAGE and NUMPAGES (one page), "=" with MOD, INT and
-// arithmetic and the \# switch, and IF with a comparison and two texts.
+// It knows the fields the add-in uses: PAGE and NUMPAGES (one page), "=" (Arithmetic) with the
+// \# switch, and IF with a comparison and two texts.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -41,9 +41,7 @@ namespace OfficeStandIn.Word
             if (c.StartsWith("="))
             {
                 int sw = c.IndexOf("\\#", StringComparison.Ordinal);
-                int pos = 0;
-                string expr = (sw < 0 ? c.Substring(1) : c.Substring(1, sw - 1)).Replace(" ", "");
-                double v = Expression(expr, ref pos);
+                double v = Arithmetic.Evaluate(sw < 0 ? c.Substring(1) : c.Substring(1, sw - 1), null);
                 return v.ToString(sw < 0 ? "0.##########" : "0", CultureInfo.InvariantCulture);
             }
             if (word == "IF")
@@ -84,43 +82,6 @@ namespace OfficeStandIn.Word
                 i = end;
             }
             return t;
-        }
-
-        private static double Expression(string s, ref int i)
-        {
-            double v = Term(s, ref i);
-            while (i < s.Length && (s[i] == '+' || s[i] == '-'))
-                v = s[i++] == '+' ? v + Term(s, ref i) : v - Term(s, ref i);
-            return v;
-        }
-
-        private static double Term(string s, ref int i)
-        {
-            double v = Factor(s, ref i);
-            while (i < s.Length && (s[i] == '*' || s[i] == '/'))
-                v = s[i++] == '*' ? v * Factor(s, ref i) : v / Factor(s, ref i);
-            return v;
-        }
-
-        private static double Factor(string s, ref int i)
-        {
-            if (s[i] == '-') { i++; return -Factor(s, ref i); }
-            if (s[i] == '(') { i++; double v = Expression(s, ref i); i++; return v; }
-            int start = i;
-            if (char.IsLetter(s[i]))
-            {
-                while (char.IsLetter(s[i])) i++;
-                string fn = s.Substring(start, i - start).ToUpperInvariant();
-                i++;   // (
-                List<double> args = new List<double> { Expression(s, ref i) };
-                while (s[i] == ',') { i++; args.Add(Expression(s, ref i)); }
-                i++;   // )
-                if (fn == "INT") return Math.Floor(args[0]);
-                if (fn == "MOD") return args[0] - args[1] * Math.Floor(args[0] / args[1]);
-                throw new FormatException("Unknown function " + fn);
-            }
-            while (i < s.Length && (char.IsDigit(s[i]) || s[i] == '.')) i++;
-            return double.Parse(s.Substring(start, i - start), CultureInfo.InvariantCulture);
         }
     }
 
