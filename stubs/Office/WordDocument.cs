@@ -105,7 +105,6 @@ namespace OfficeStandIn.Word
         internal readonly List<Field> fields = new List<Field>();
         internal readonly Spans live = new Spans();
         internal readonly Document owner;
-        internal Story next;   // the same story in the next section
 
         internal Story(Document owner, string content, CharFormat format)
         {
