@@ -23,8 +23,7 @@ namespace AdlamOffice.Tests
                 Assert.Contains("fnHelp", h.Ids);
                 Assert.DoesNotContain("addCapital", h.Ids);
                 Assert.DoesNotContain("numpad", h.Ids);
-                Assert.Equal(h.Ids.Count(), h.Labels.Count);
-                Assert.DoesNotContain(h.Labels, l => l.Value.Length == 0 || l.Value == l.Key && char.IsLower(l.Key[0]));
+                h.AssertEveryIdLabelled();
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using AdlamOffice;
 using OfficeStandIn;
 using Xunit;
@@ -32,6 +33,13 @@ namespace AdlamOffice.Tests
             OfficeStandIn.Excel.Application excel = (OfficeStandIn.Excel.Application)host.Application;
             excel.Select(address);
             return excel.Selection.Value2;
+        }
+
+        // Every control of the ribbon answers GetLabel with a label of its own.
+        internal static void AssertEveryIdLabelled(this Host host)
+        {
+            Assert.Equal(host.Ids.Count(), host.Labels.Count);
+            Assert.DoesNotContain(host.Labels, l => l.Value.Length == 0 || l.Value == l.Key && char.IsLower(l.Key[0]));
         }
 
         private static Host Load(IHostApplication app, string name, string[] lines, string ribbon)

@@ -25,8 +25,7 @@ namespace AdlamOffice.Tests
                 Assert.Contains("slideNum", h.Ids);
                 Assert.DoesNotContain("legacy", h.Ids);
                 Assert.DoesNotContain("pageNum", h.Ids);
-                Assert.Equal(h.Ids.Count(), h.Labels.Count);
-                Assert.DoesNotContain(h.Labels, l => l.Value.Length == 0 || l.Value == l.Key && char.IsLower(l.Key[0]));
+                h.AssertEveryIdLabelled();
             }
         }
 

@@ -18,8 +18,7 @@ namespace AdlamOffice.Tests
                 Assert.Contains("makeDefault", h.Ids);
                 Assert.Contains("legacy", h.Ids);
                 Assert.DoesNotContain("slideNum", h.Ids);
-                Assert.Equal(h.Ids.Count(), h.Labels.Count);
-                Assert.DoesNotContain(h.Labels, l => l.Value.Length == 0 || l.Value == l.Key && char.IsLower(l.Key[0]));
+                h.AssertEveryIdLabelled();
                 Assert.Equal(new[] { "English", "Français" }, h.Items("lang"));
                 h.Pick("lang", 1);
                 Assert.Equal("Corriger l'affichage", h.Labels["fix"]);

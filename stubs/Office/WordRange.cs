@@ -96,6 +96,7 @@ namespace OfficeStandIn.Word
             Text = string.Empty;
             SetRange(s, Fields.Insert(story, s, XML));
         }
+
         public Paragraphs Paragraphs { get { return new Paragraphs(story, start, end); } }
         public IEnumerable Words { get { return WordRanges(start, end); } }
         public Font Font { get { return new Font(story.formats.Skip(start).Take(end - start).ToList()); } }
