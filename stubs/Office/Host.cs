@@ -132,8 +132,6 @@ namespace OfficeStandIn
                 Callback(e, "onAction", id);
         }
 
-        public bool Pressed(string id) { return (bool)Callback(Control(id), "getPressed", id); }
-
         // Item N of a dropdown.
         public void Pick(string id, int index) { Callback(Control(id), "onAction", id, "item" + index, index); }
 
@@ -297,7 +295,6 @@ namespace OfficeStandIn
     {
         private readonly Host host;
         internal RibbonUI(Host host) { this.host = host; }
-        public int Invalidations { get; private set; }
-        public void Invalidate() { Invalidations++; host.ReadLabels(); }
+        public void Invalidate() { host.ReadLabels(); }
     }
 }
