@@ -197,7 +197,8 @@ namespace AdlamOffice
                 if (char.IsHighSurrogate(s[i]) && i + 1 < s.Length && char.IsLowSurrogate(s[i + 1]))
                 {
                     int cp = char.ConvertToUtf32(s[i], s[i + 1]);
-                    if (IsSmall(cp) && StartsSentence(sb.ToString(), true))
+                    string before = sb.ToString();   // from the line's start: a line break starts a sentence
+                    if (IsSmall(cp) && StartsSentence(before.Substring(before.LastIndexOfAny(new[] { '\r', '\n', '\v', '\u2029' }) + 1), true))
                     {
                         string word = s.Substring(i, Math.Min(4, s.Length - i));
                         int len = InitialLength(word);
@@ -217,7 +218,7 @@ namespace AdlamOffice
             if (string.IsNullOrEmpty(word)) return null;
             if (word.Length == 5 && word != NameLatin && string.Equals(word, NameLatin, StringComparison.OrdinalIgnoreCase))
                 return NameLatin;
-            if (word.Length == 10 && word != NameAdlam && Lower(word) == Lower(NameAdlam))
+            if (word.Length == NameAdlam.Length && word != NameAdlam && Lower(word) == Lower(NameAdlam))
                 return NameAdlam;
             if (ProperNouns.Contains(Lower(word)))
             {

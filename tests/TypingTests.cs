@@ -34,8 +34,8 @@ namespace AdlamOffice.Tests
             AdlamText.ProperNouns.Add(Small(7) + Small(8));
             using (Host h = Hosted.Word(""))
             {
-                h.Type("we write adlam and " + Small(7) + Small(8) + ".");
-                Assert.Equal("we write ADLaM and " + Cap(7) + Small(8) + ".", h.Paragraph(1));
+                h.Type("we write adlam and " + Small(7) + Small(8) + " " + AdlamText.Upper(AdlamText.NameAdlam) + ".");
+                Assert.Equal("we write ADLaM and " + Cap(7) + Small(8) + " " + AdlamText.NameAdlam + ".", h.Paragraph(1));
             }
         }
 
