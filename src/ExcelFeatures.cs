@@ -205,8 +205,7 @@ namespace AdlamOffice
                         {
                             if (IsFormula(fo[r, c])) continue;
                             object nv = transform(va[r, c]);
-                            outArr[r, c] = nv;
-                            if (!Equals(nv, va[r, c])) changed = true;
+                            if (!Equals(nv, va[r, c])) { outArr[r, c] = nv; changed = true; }   // others keep their formula text
                         }
                     if (changed) area.GetType().InvokeMember("Formula", System.Reflection.BindingFlags.SetProperty, null, area, new[] { outArr });
                 }
@@ -316,6 +315,7 @@ namespace AdlamOffice
                     if (LooksLikeDateOrTime(fmt))
                         continue;
                     int decimals = -1; // general format: shortest round-trip
+                    bool percent = fmt.Contains("%");
                     int dot = fmt.IndexOf('.');
                     if (dot >= 0)
                     {
@@ -324,7 +324,7 @@ namespace AdlamOffice
                             decimals++;
                     }
                     cell.GetType().InvokeMember("Value2", System.Reflection.BindingFlags.SetProperty, null, cell,
-                        new object[] { AdlamText.FormatNumber((double)v, decimals) });
+                        new object[] { AdlamText.FormatNumber(percent ? (double)v * 100 : (double)v, decimals) + (percent ? "%" : "") });
                 }
             }
             catch (Exception ex)

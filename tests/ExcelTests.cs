@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using AdlamOffice;
 using OfficeStandIn;
@@ -11,6 +12,9 @@ namespace AdlamOffice.Tests
     public class ExcelTests
     {
         const int Rtl = -5004;
+        // Values compared by Equals: xunit compares two strings as objects by CompareTo, which
+        // under Mono takes ADLaM letters of a case for the same.
+        static readonly IEqualityComparer<object> Same = EqualityComparer<object>.Default;
 
         private static Excel.Application App(Host h) { return (Excel.Application)h.Application; }
 
@@ -82,7 +86,7 @@ namespace AdlamOffice.Tests
                 Assert.Equal("AB CD", h.Cell("A1"));
                 h.Application.Select("A1:C1");
                 h.Click("capWords");
-                Assert.Equal(new object[] { "Ab Cd", Cap(Nun) + Cap(Daali) + Small(2) }, new[] { h.Cell("A1"), h.Cell("B1") });
+                Assert.Equal(new object[] { "Ab Cd", Cap(Nun) + Cap(Daali) + Small(2) }, new[] { h.Cell("A1"), h.Cell("B1") }, Same);
                 h.Application.Select("C1");
                 Assert.Equal("=1+2", App(h).Selection.Formula);
             }
@@ -91,12 +95,14 @@ namespace AdlamOffice.Tests
         [Fact]
         public void DigitButtonsTurnNumbersIntoAdlamTextAndBackSoTheySumAgain()
         {
-            using (Host h = Hosted.Excel("12.5\t30", "=A1+B1\tx 7"))
+            using (Host h = Hosted.Excel("12.5\t30\t#N/A", "=A1+B1\tx 7"))
             {
-                h.Application.Select("A1:B2");
+                h.Application.Select("A1:C2");
                 h.Click("toAdlam");
                 Assert.Equal(new object[] { Digit(1) + Digit(2) + "." + Digit(5), "x " + Digit(7), 0.0 },
-                    new[] { h.Cell("A1"), h.Cell("B2"), h.Cell("A2") });
+                    new[] { h.Cell("A1"), h.Cell("B2"), h.Cell("A2") }, Same);
+                h.Application.Select("C1");
+                Assert.Equal("#N/A", App(h).Selection.Formula);   // an error cell is no number
                 h.Application.Select("A1:B2");
                 h.Click("toLatin");
                 Assert.Equal(new object[] { 12.5, "x 7", 42.5 }, new[] { h.Cell("A1"), h.Cell("B2"), h.Cell("A2") });
@@ -110,16 +116,21 @@ namespace AdlamOffice.Tests
             Settings.ExcelConvertOnEntry = true;
             Settings.AutoCapital = true;
             AdlamText.DecimalSeparator = ".";
-            using (Host h = Hosted.Excel("\t{0.00}\t{dd/mm/yyyy}"))
+            using (Host h = Hosted.Excel("\t{0.00}\t{dd/mm/yyyy}\t{0%}"))
             {
                 h.Application.Select("A1");
                 h.Type(Small(1) + ". " + Small(2) + " adlam\n");
+                App(h).Selection.Value2 = Small(3) + "\n" + Small(4);   // a cell of two lines
+                Assert.Equal(Cap(3) + "\n" + Cap(4), h.Cell("A2"), Same);
+                h.Application.Select("D1");
+                h.Type("0.5\n");
+                Assert.Equal(Digit(5) + Digit(0) + "%", h.Cell("D1"), Same);
                 h.Application.Select("B1");
                 h.Type("7\n=2+3\n");
                 h.Application.Select("C1");
                 h.Type("45000\n0.25\n");
                 Assert.Equal(new object[] { Cap(1) + ". " + Cap(2) + " ADLaM", Digit(7) + "." + Digit(0) + Digit(0), 5.0, 45000.0, Digit(0) + "." + Digit(2) + Digit(5) },
-                    new[] { h.Cell("A1"), h.Cell("B1"), h.Cell("B2"), h.Cell("C1"), h.Cell("C2") });
+                    new[] { h.Cell("A1"), h.Cell("B1"), h.Cell("B2"), h.Cell("C1"), h.Cell("C2") }, Same);
                 h.Application.Select("D1:D2001");
                 App(h).Selection.Value2 = 3;
                 Assert.Equal(3.0, h.Cell("D5"));

@@ -180,7 +180,7 @@ namespace OfficeStandIn.Excel
 
     public class Cell
     {
-        internal object Value;          // a double, a string or null
+        internal object Value;          // a double, a string, null, or the int error code of #N/A
         internal string Formula;        // "=..." or null
         public string NumberFormat = "General";
         internal string FontName;       // null: the Normal style's
@@ -259,7 +259,7 @@ namespace OfficeStandIn.Excel
                     sb.Append(c > used.c1 ? " | " : " ");
                     if (cell.FontName != null && cell.FontName != normalFont) sb.Append('{').Append(cell.FontName).Append('}');
                     if (cell.Formula != null) sb.Append(cell.Formula).Append(" -> ");
-                    sb.Append(v is double ? ((double)v).ToString(CultureInfo.InvariantCulture) : v as string);
+                    sb.Append(v is double ? ((double)v).ToString(CultureInfo.InvariantCulture) : v is int ? Excel.Range.NotAvailable : v as string);
                     if (cell.ReadingOrder == Application.xlRTL) sb.Append(" <rtl>");
                 }
                 sb.Append('\n');
@@ -270,6 +270,8 @@ namespace OfficeStandIn.Excel
     // A rectangle of cells, rows and columns from 1.
     public class Range : IEnumerable
     {
+        internal const string NotAvailable = "#N/A";
+        internal const int NotAvailableCode = unchecked((int)0x800A07FA);   // as Value2 gives the error
         internal readonly Worksheet sheet;
         internal readonly int r1, c1, r2, c2;
 
@@ -329,7 +331,7 @@ namespace OfficeStandIn.Excel
 
         private static object FormulaOf(Cell c)
         {
-            return c.Formula ?? (c.Value is double ? ((double)c.Value).ToString(CultureInfo.InvariantCulture) : c.Value as string ?? string.Empty);
+            return c.Formula ?? (c.Value is double ? ((double)c.Value).ToString(CultureInfo.InvariantCulture) : c.Value is int ? NotAvailable : c.Value as string ?? string.Empty);
         }
 
         private object[,] Grid(Func<Cell, object> read)
@@ -350,7 +352,7 @@ namespace OfficeStandIn.Excel
             sheet.app.Changed(this);
         }
 
-        // As a person enters it: "=..." a formula, a number a number, other text text.
+        // As a person enters it: "=..." a formula, a number a number, #N/A the error, other text text.
         internal void Enter(object value)
         {
             Cell cell = sheet.At(r1, c1);
@@ -358,6 +360,7 @@ namespace OfficeStandIn.Excel
             double d;
             cell.Formula = s != null && s.StartsWith("=") ? s : null;
             cell.Value = cell.Formula != null || s == string.Empty ? null
+                : s == NotAvailable ? NotAvailableCode
                 : s != null && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d
                 : value is int ? (double)(int)value : value;
         }
