@@ -39,6 +39,9 @@ namespace AdlamOffice
                     // Apply mark only in legacy mode
                     if (Settings.LegacyMode && text.Length > 0 && text[0] != '\u200F')
                     {
+                        int at = paragraphRange.Start;   // the mark shifts the selection after it
+                        if (at <= originalStart) originalStart++;
+                        if (at <= originalEnd) originalEnd++;
                         paragraphRange.InsertBefore('\u200F'.ToString());
                         paragraphRange = paragraph.Range;
                     }
