@@ -1,66 +1,57 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace AdlamOffice
 {
     public partial class PowerPointFeatures
     {
-        // Paragraph / frame direction: 1 = left-to-right, 2 = right-to-left.
-        public void SetDirection(bool rtl)
+        const int RTL = 2;
+        const int LTR = 1;
+        const int msoTrue = -1, msoFalse = 0;
+        const int SelText = 3, SelShapes = 2;
+        const int PhSlideNumber = 13;
+        readonly dynamic app;
+        readonly HashSet<string> applied = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        string lastShape = string.Empty, lastFixKey = string.Empty;
+        public PowerPointFeatures(object application) { app = application; }
+
+        dynamic ActivePresentation()
         {
-            foreach (dynamic tr in SelectedTexts(acceptWhole: false))
+            try { return (((dynamic)app).Presentations.Count > 0) ? ((dynamic)app).ActivePresentation : null; }
+            catch { return null; }
+        }
+        dynamic Selection()
+        {
+            try { return ((dynamic)app).ActiveWindow.Selection; } catch { return null; }
+        }
+
+        static void SetFont(dynamic font2, string name)
+        {
+            try { font2.Name = name; } catch { }
+            try { font2.NameComplexScript = name; } catch { }
+            try { font2.NameOther = name; } catch { }
+            try { font2.NameAscii = name; } catch { }
+        }
+
+        static IEnumerable<dynamic> TextRanges(object pres)
+        {
+            for (int s = 1; s <= Convert.ToInt32(((dynamic)pres).Slides.Count); s++)
             {
-                try { tr.Paragraphs.ParagraphFormat.TextDirection = rtl ? 2 : 1; }
-                catch
-                {
-                    try { tr.ParagraphFormat.TextDirection = rtl ? 2 : 1; }
-                    catch { }
-                }
+                dynamic slide = ((dynamic)pres).Slides[s];
+                foreach (var t in ShapeTexts(slide.Shapes)) yield return t;
+                dynamic layout = slide.CustomLayout;
+                foreach (var t in ShapeTexts(layout.Shapes)) yield return t;
+                foreach (dynamic master in new[] { ((dynamic)pres).SlideMaster, ((dynamic)pres).NotesMaster, ((dynamic)pres).HandoutMaster })
+                    foreach (var t in ShapeTexts(master.Shapes)) yield return t;
             }
         }
 
-        // Re-store every paragraph that contains Adlam text with the configured font,
-        // working on the selection or, when nothing is selected, on the whole presentation.
-        public void FixDisplay()
+        static IEnumerable<dynamic> ShapeTexts(dynamic shapes)
         {
-            dynamic pres = ActivePresentation();
-            if (pres == null) return;
-            List<dynamic> targets = SelectedTexts(acceptWhole: false);
-            if (targets.Count == 0) targets = new List<dynamic>(TextRanges(pres));
-            string font = Settings.Font;
-            foreach (dynamic tr in targets)
+            for (int i = 1; i <= Convert.ToInt32(shapes.Count); i++)
             {
-                int n = tr.Paragraphs.Count;
-                for (int p = 1; p <= n; p++)
-                {
-                    dynamic para = tr.Paragraphs(p, 1);
-                    string text = (string)para.Text;
-                    if (!AdlamText.ContainsAdlam(text)) continue;
-                    MakeAdlam(para, font);
-                }
-            }
-        }
-
-        // Rewrite the text of a range run by run so that each run keeps its own formatting.
-        // When the whole-text transform keeps the length, its result is sliced back onto the runs;
-        // otherwise each run is transformed on its own.
-        private static void TransformKeepingRuns(dynamic tr, Func<string, string> whole, Func<string, string> perRun)
-        {
-            string text = tr.Text ?? string.Empty;
-            string fixedWhole = whole != null ? whole(text) : null;
-            dynamic runs = tr.Runs();
-            int nr = runs.Count;
-            int pos = 0;
-            bool reshapeWhole = fixedWhole != null && fixedWhole.Length == text.Length;
-            for (int r = 1; r <= nr; r++)
-            {
-                dynamic rn = tr.Runs(r, 1);
-                string seg = rn.Text ?? string.Empty;
-                string nw = reshapeWhole
-                    ? fixedWhole.Substring(pos, Math.Min(seg.Length, fixedWhole.Length - pos))
-                    : (perRun ?? whole)(seg);
-                pos += seg.Length;
-                if (nw != seg) rn.Text = nw;
+                foreach (dynamic text in ShapeText(shapes[i])) yield return text;
             }
         }
     }

@@ -1,80 +1,49 @@
-using AdlamOffice;
 using System;
-using System.Runtime.CompilerServices;
+using System.Collections.Generic;
 
 namespace AdlamOffice
 {
     public partial class WordFeatures
     {
-        // --- 1. FIX DISPLAY (v6.0) ---
-        // Logic: Marks selection with explicit Start/End -> Applies settings per paragraph -> Sets Reading Order THROUGH RANGE.
-        public int FixDisplay()
+        private const int RtlOrder = 0;
+        private const int LtrOrder = 1;
+        private const int StyleNormal = -1;
+        private const int ReplaceOne = 1;
+        private const int ReplaceAll = 2;
+        private const int MaxPageDigits = 4;
+
+        private readonly dynamic app;
+        private readonly HashSet<string> applied = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        private int lastCapitalized = -1;
+        private int lastNameFix = -1;
+
+        public WordFeatures(object application)
         {
-            var doc = ActiveDocOrNull();
-            if (doc == null)
-            {
-                return 0;
-            }
+            app = application;
+        }
 
-            // 1. Record the original selection start and END explicitly.
-            dynamic selection = app.Selection;
-            int originalStart = selection.Start;
-            int originalEnd = selection.End;
-            dynamic scope = originalStart == originalEnd ? doc.Content : selection.Range;
-            string targetFont = Settings.Font;
-            int changed = 0;
+        // ======================================================== context ====
 
-            bool undoOn = BeginUndo("Fix ADLaM Display");
+        /// <summary>Null when no document is open - prevents a COM crash.</summary>
+        private dynamic ActiveDocOrNull()
+        {
             try
             {
-                app.ScreenUpdating = false;
-
-                foreach (dynamic paragraph in scope.Paragraphs)
-                {
-                    dynamic paragraphRange = paragraph.Range;
-                    string text = paragraphRange.Text;
-
-                    if (!AdlamText.ContainsAdlam(text)) continue;
-
-                    // Apply mark only in legacy mode
-                    if (Settings.LegacyMode && text.Length > 0 && text[0] != '\u200F')
-                    {
-                        int at = paragraphRange.Start;   // the mark shifts the selection after it
-                        if (at <= originalStart) originalStart++;
-                        if (at <= originalEnd) originalEnd++;
-                        paragraphRange.InsertBefore('\u200F'.ToString());
-                        paragraphRange = paragraph.Range;
-                    }
-
-                    // 2. Robust Paragraph Direction (Range-based)
-                    paragraphRange.ParagraphFormat.ReadingOrder = 0; // wdReadingOrderRtl
-
-                    // 3. Robust Font Setting (Range-based)
-                    SetFonts(paragraphRange.Font, targetFont, true);
-
-                    // 4. Smart Toggle
-                    try
-                    {
-                        paragraphRange.Select();
-                        app.Selection.RtlRun();
-                    }
-                    catch { }
-
-                    changed++;
-                }
-
-                return changed;
+                return (app.Documents.Count > 0) ? app.ActiveDocument : null;
             }
-            finally
+            catch
             {
-                app.ScreenUpdating = true;
-                try
-                {
-                    doc.Range(originalStart, originalEnd).Select();
-                }
-                catch { }
-                EndUndo(undoOn);
+                return null;
             }
+        }
+
+        private static void SetFonts(dynamic font, string name, bool allSlots)
+        {
+            try { font.NameBi = name; } catch { }
+            if (!allSlots) return;
+            try { font.Name = name; } catch { }
+            try { font.NameAscii = name; } catch { }
+            try { font.NameOther = name; } catch { }
         }
     }
 }

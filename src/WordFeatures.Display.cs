@@ -1,0 +1,80 @@
+using AdlamOffice;
+using System;
+using System.Runtime.CompilerServices;
+
+namespace AdlamOffice
+{
+    public partial class WordFeatures
+    {
+        // --- 1. FIX DISPLAY (v6.0) ---
+        // Logic: Marks selection with explicit Start/End -> Applies settings per paragraph -> Sets Reading Order THROUGH RANGE.
+        public int FixDisplay()
+        {
+            var doc = ActiveDocOrNull();
+            if (doc == null)
+            {
+                return 0;
+            }
+
+            // 1. Record the original selection start and END explicitly.
+            dynamic selection = app.Selection;
+            int originalStart = selection.Start;
+            int originalEnd = selection.End;
+            dynamic scope = originalStart == originalEnd ? doc.Content : selection.Range;
+            string targetFont = Settings.Font;
+            int changed = 0;
+
+            bool undoOn = BeginUndo("Fix ADLaM Display");
+            try
+            {
+                app.ScreenUpdating = false;
+
+                foreach (dynamic paragraph in scope.Paragraphs)
+                {
+                    dynamic paragraphRange = paragraph.Range;
+                    string text = paragraphRange.Text;
+
+                    if (!AdlamText.ContainsAdlam(text)) continue;
+
+                    // Apply mark only in legacy mode
+                    if (Settings.LegacyMode && text.Length > 0 && text[0] != '\u200F')
+                    {
+                        int at = paragraphRange.Start;   // the mark shifts the selection after it
+                        if (at <= originalStart) originalStart++;
+                        if (at <= originalEnd) originalEnd++;
+                        paragraphRange.InsertBefore('\u200F'.ToString());
+                        paragraphRange = paragraph.Range;
+                    }
+
+                    // 2. Robust Paragraph Direction (Range-based)
+                    paragraphRange.ParagraphFormat.ReadingOrder = 0; // wdReadingOrderRtl
+
+                    // 3. Robust Font Setting (Range-based)
+                    SetFonts(paragraphRange.Font, targetFont, true);
+
+                    // 4. Smart Toggle
+                    try
+                    {
+                        paragraphRange.Select();
+                        app.Selection.RtlRun();
+                    }
+                    catch { }
+
+                    changed++;
+                }
+
+                return changed;
+            }
+            finally
+            {
+                app.ScreenUpdating = true;
+                try
+                {
+                    doc.Range(originalStart, originalEnd).Select();
+                }
+                catch { }
+                EndUndo(undoOn);
+            }
+        }
+    }
+}
