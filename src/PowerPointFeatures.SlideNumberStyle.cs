@@ -1,6 +1,3 @@
-using System;
-
-
 namespace AdlamOffice
 {
     public partial class PowerPointFeatures

@@ -1,6 +1,3 @@
-using Point = System.Drawing.Point;
-
-
 namespace AdlamOffice
 {
     public partial class PowerPointFeatures

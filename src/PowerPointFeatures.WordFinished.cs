@@ -1,15 +1,5 @@
 using System;
 using static AdlamOffice.AdlamText;
-using System.Windows.Forms;
-using System.Linq;
-using System.Security.Policy;
-using System.Security.Cryptography.X509Certificates;
-using Microsoft.VisualBasic;
-using System.Linq.Expressions;
-using System.Runtime.CompilerServices;
-using Microsoft.CSharp.RuntimeBinder;
-
-using Microsoft.Win32;
 
 namespace AdlamOffice {
     public partial class PowerPointFeatures {

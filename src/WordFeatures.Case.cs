@@ -1,5 +1,3 @@
-using System;
-
 namespace AdlamOffice
 {
     public partial class WordFeatures

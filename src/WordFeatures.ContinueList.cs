@@ -1,7 +1,3 @@
-using System;
-using System.Linq;
-using System.Windows.Forms;
-
 namespace AdlamOffice
 {
     public partial class WordFeatures

@@ -1,7 +1,3 @@
-using AdlamOffice;
-using System;
-using System.Runtime.CompilerServices;
-
 namespace AdlamOffice
 {
     public partial class WordFeatures

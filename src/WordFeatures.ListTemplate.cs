@@ -7,8 +7,6 @@
  *    ListLevel.NumberFormat = "%1{mark}"   ({mark} = ")" or ".")
  *    ListLevel.Font                        (set to the digit font)
  */
-using System;
-using System.Collections.Generic;
 
 namespace AdlamOffice
 {

@@ -1,7 +1,4 @@
 using System;
-using System.IO.MemoryMappedFiles;
-using System.Runtime.Serialization.Json;
-using System.Windows.Forms;
 
 namespace AdlamOffice
 {

@@ -1,12 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Drawing.Imaging;
-using Microsoft.Win32;
-using System.Windows.Forms;
-using Microsoft.Win32.SafeHandles;
-
-
 namespace AdlamOffice {
     public partial class WordFeatures {
         // When the page-number font changes, page fields, digit fields,

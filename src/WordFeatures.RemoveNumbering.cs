@@ -1,5 +1,3 @@
-using System;
-
 namespace AdlamOffice
 {
     /// <summary>Word-level list helpers working on the active document through late-bound COM calls.</summary>

@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-
 namespace AdlamOffice
 {
     // Document-level features: inserting and refreshing a table of contents

@@ -1,20 +1,10 @@
-#region Using Directives
-
-using System;
-using System.Windows.Forms;
-
-#endregion Using Directives
-
 namespace AdlamOffice
 {
-	//==========
 	public partial class WordFeatures
 	{
-		//----------
 		// Strips the Word-inherent trailing empty paragraph (the last paragraph
 		// of any document always has a terminating mark) so region concatenation
 		// doesn't accumulate extra blank lines between paragraphs.
-		//
 		static void RemoveTrailingEmptyParagraph(dynamic story)
 		{
 			try
