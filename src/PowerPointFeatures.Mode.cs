@@ -2,7 +2,7 @@ namespace AdlamOffice
 {
     public partial class PowerPointFeatures
     {
-        // Applique le mode a toutes les formes d'une presentation.
+        // Applies the mode to every shape of a presentation.
         public void ApplyMode(dynamic pres)
         {
             if (pres == null) return;

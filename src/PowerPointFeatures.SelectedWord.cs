@@ -5,7 +5,7 @@ namespace AdlamOffice
         private const int ppSelectionText = 3;
 
         /// <summary>
-        /// 返回当前选中的文字（形状内文本）。
+        /// The selected text (text inside a shape).
         /// </summary>
         public string SelectedWord()
         {

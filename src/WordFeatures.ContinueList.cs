@@ -3,9 +3,9 @@ namespace AdlamOffice
     public partial class WordFeatures
     {
         /// <summary>
-        /// 現在の段落の先頭に、指定レベルのプレースホルダ番号とマークを入れる。
-        /// 段落が既に番号で始まっている場合は何もしない。
-        /// 入力後、段落の書式を整えて番号を振り直す。
+        /// Puts a placeholder number of the given level and the mark at the start of the
+        /// current paragraph; does nothing when the paragraph already starts with a number.
+        /// Then styles the paragraph and renumbers the list.
         /// </summary>
         public void ContinueList(int level, char mark)
         {

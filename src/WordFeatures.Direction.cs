@@ -1,7 +1,7 @@
 namespace AdlamOffice
 {
     /// <summary>
-    /// RTL/LTR paragraph yönü helper'ları.
+    /// Right-to-left and left-to-right paragraph direction.
     /// </summary>
     public partial class WordFeatures
     {

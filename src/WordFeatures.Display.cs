@@ -2,8 +2,8 @@ namespace AdlamOffice
 {
     public partial class WordFeatures
     {
-        // --- 1. FIX DISPLAY (v6.0) ---
-        // Logic: Marks selection with explicit Start/End -> Applies settings per paragraph -> Sets Reading Order THROUGH RANGE.
+        // Fix display: records the selection's start and end, applies the settings to each
+        // ADLaM paragraph through its range, then restores the selection.
         public int FixDisplay()
         {
             var doc = ActiveDocOrNull();
@@ -12,7 +12,7 @@ namespace AdlamOffice
                 return 0;
             }
 
-            // 1. Record the original selection start and END explicitly.
+            // Record the original selection start and end.
             dynamic selection = app.Selection;
             int originalStart = selection.Start;
             int originalEnd = selection.End;
@@ -42,13 +42,13 @@ namespace AdlamOffice
                         paragraphRange = paragraph.Range;
                     }
 
-                    // 2. Robust Paragraph Direction (Range-based)
+                    // Paragraph direction, set through the range
                     paragraphRange.ParagraphFormat.ReadingOrder = 0; // wdReadingOrderRtl
 
-                    // 3. Robust Font Setting (Range-based)
+                    // Font, set through the range
                     SetFonts(paragraphRange.Font, targetFont, true);
 
-                    // 4. Smart Toggle
+                    // Right-to-left run
                     try
                     {
                         paragraphRange.Select();

@@ -4,9 +4,7 @@ namespace AdlamOffice
 {
     public partial class WordFeatures
     {
-        // ----------------------------------------------------------------
-        // A) Change List Level (structured indentation)
-        // ----------------------------------------------------------------
+        // Change list level (structured indentation)
         public void ChangeListLevel(int delta)
         {
             var doc = ActiveDocOrNull();

@@ -1,5 +1,5 @@
 /*
- * WordFeatures.cs — list numbering helpers for the Word add-in.
+ * List numbering helpers for the Word add-in.
  *
  * ADLaM list templates are defined directly through Word COM calls (late binding):
  *

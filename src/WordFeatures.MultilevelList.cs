@@ -2,9 +2,6 @@ using System;
 
 namespace AdlamOffice
 {
-    // =====================================================================
-    //  WORD FEATURES
-    // =====================================================================
     public partial class WordFeatures
     {
         public void ApplyMultilevelList()

@@ -18,7 +18,7 @@ namespace AdlamOffice
             return true;
         }
 
-        /// <summary>Delete any typed ادلم prefixes inside a range before re-prefixing it.</summary>
+        /// <summary>Delete any typed ADLaM prefixes inside a range before re-prefixing it.</summary>
         private void StripTypedPrefixes(dynamic rng)
         {
             foreach (dynamic p in rng.Paragraphs)

@@ -22,8 +22,6 @@ namespace AdlamOffice
             app = application;
         }
 
-        // ======================================================== context ====
-
         /// <summary>Null when no document is open - prevents a COM crash.</summary>
         private dynamic ActiveDocOrNull()
         {
