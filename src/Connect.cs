@@ -358,7 +358,7 @@ namespace AdlamOffice
             if (KeyboardHook.IsDown(0x11) || KeyboardHook.IsDown(0x12)) return false;
             if (vk >= 96 && vk <= 105 && Settings.PowerPointMode && Settings.NumpadAdlam && ppt.TextIsSelected())
             {
-                KeyboardHook.PostChar(0x1E950 + (vk - 96));
+                KeyboardHook.PostChar(AdlamText.DigitZero + (vk - 96));
                 return true;
             }
             if (vk == 13)

@@ -20,8 +20,7 @@ namespace AdlamOffice
             try
             {
                 dynamic range = Selection();
-                // 3 = ppSelectionText
-                if (range == null || (int)range.Type != 3)
+                if (range == null || (int)range.Type != ppSelectionText)
                 {
                     return;
                 }

@@ -5,15 +5,15 @@ namespace AdlamOffice
 {
     public partial class PowerPointFeatures
     {
-        // Paragraph / frame direction: 1 = left-to-right, 2 = right-to-left.
+        // Paragraph / frame direction.
         public void SetDirection(bool rtl)
         {
             foreach (dynamic tr in SelectedTexts(acceptWhole: false))
             {
-                try { tr.Paragraphs.ParagraphFormat.TextDirection = rtl ? 2 : 1; }
+                try { tr.Paragraphs.ParagraphFormat.TextDirection = rtl ? RTL : LTR; }
                 catch
                 {
-                    try { tr.ParagraphFormat.TextDirection = rtl ? 2 : 1; }
+                    try { tr.ParagraphFormat.TextDirection = rtl ? RTL : LTR; }
                     catch { }
                 }
             }

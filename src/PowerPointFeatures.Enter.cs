@@ -9,7 +9,7 @@ namespace AdlamOffice
 		public bool HandleEnter(Action<Action> later)
 		{
 			dynamic sel = Selection();
-			if (sel == null || (int)sel.Type != 3) return false;
+			if (sel == null || (int)sel.Type != ppSelectionText) return false;
 			dynamic caret = sel.TextRange2;
 			if ((int)caret.Length != 0) return false;
 			dynamic range = sel.ShapeRange.Item(1).TextFrame2.TextRange;

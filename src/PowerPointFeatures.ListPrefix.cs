@@ -23,8 +23,8 @@ namespace AdlamOffice
             catch { }
 
             dynamic pf = p.ParagraphFormat;
-            try { pf.Bullet.Visible = 0; } catch { }           // msoFalse
-            try { pf.TextDirection = 2; } catch { }            // ppDirectionRightToLeft
+            try { pf.Bullet.Visible = msoFalse; } catch { }
+            try { pf.TextDirection = RTL; } catch { }
         }
     }
 }

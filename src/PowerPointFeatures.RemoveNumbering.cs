@@ -25,7 +25,7 @@ namespace AdlamOffice
                     }
                     try
                     {
-                        shape.Paragraphs(i, 1).ParagraphFormat.Bullet.Visible = 0;
+                        shape.Paragraphs(i, 1).ParagraphFormat.Bullet.Visible = msoFalse;
                     }
                     catch
                     {

@@ -10,9 +10,7 @@ namespace AdlamOffice
             dynamic sel = Selection();
             if (sel == null) { return texts; }
             int st = sel.Type;
-            const int pptSelectionText = 3; const int pptSelectionShapes = 2;
-
-            if (st == pptSelectionText)
+            if (st == ppSelectionText)
             {
                 dynamic tr = sel.TextRange2;
                 if ((int)tr.Length == 0 && acceptWhole)
@@ -25,7 +23,7 @@ namespace AdlamOffice
                     texts.Add(tr);
                 }
             }
-            else if (st == pptSelectionShapes)
+            else if (st == ppSelectionShapes)
             {
                 foreach (dynamic sh in sel.ShapeRange) { texts.AddRange(ShapeText(sh)); }
             }
@@ -34,7 +32,7 @@ namespace AdlamOffice
 
         private static void MakeAdlam(dynamic tr, string font)
         {
-            try { tr.ParagraphFormat.TextDirection = 2; } catch { }
+            try { tr.ParagraphFormat.TextDirection = RTL; } catch { }
             try { SetFont(tr.Font, font); } catch { }
         }
     }

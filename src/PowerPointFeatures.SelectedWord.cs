@@ -2,8 +2,6 @@ namespace AdlamOffice
 {
     public partial class PowerPointFeatures
     {
-        private const int ppSelectionText = 3;
-
         /// <summary>
         /// The selected text (text inside a shape).
         /// </summary>

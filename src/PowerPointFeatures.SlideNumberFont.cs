@@ -4,7 +4,6 @@ namespace AdlamOffice
     {
         private static void StyleSlideNumberFont(dynamic shapes, string digitFont)
         {
-            const int msoPlaceholder = 14;
             foreach (dynamic shape in shapes) {
                 try {
                     if ((int)shape.Type == msoPlaceholder

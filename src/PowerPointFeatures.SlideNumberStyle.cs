@@ -11,15 +11,14 @@ namespace AdlamOffice
             {
                 try
                 {
-                    // 14 = msoPlaceholder
-                    if ((int)shape.Type != 14 || (int)shape.PlaceholderFormat.Type != PhSlideNumber)
+                    if ((int)shape.Type != msoPlaceholder || (int)shape.PlaceholderFormat.Type != PhSlideNumber)
                     {
                         continue;
                     }
                     dynamic textRange = shape.TextFrame2.TextRange;
                     try
                     {
-                        textRange.ParagraphFormat.TextDirection = 2;
+                        textRange.ParagraphFormat.TextDirection = RTL;
                     }
                     catch
                     {

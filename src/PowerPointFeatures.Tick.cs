@@ -19,7 +19,7 @@ namespace AdlamOffice
 
                 // selection sync
                 dynamic sel = Selection();
-                if (sel == null || (int)sel.Type != 3) return; // ppSelectionText
+                if (sel == null || (int)sel.Type != ppSelectionText) return;
 
                 dynamic shape = sel.ShapeRange.Item(1);
                 string slide = (string)shape.Parent.Name;
@@ -28,7 +28,7 @@ namespace AdlamOffice
                 lastShape = id;
 
                 dynamic tr = shape.TextFrame2.TextRange;
-                if ((int)tr.ParagraphFormat.TextDirection != 2)
+                if ((int)tr.ParagraphFormat.TextDirection != RTL)
                     MakeAdlam(tr, Settings.Font);
             }
             catch { }

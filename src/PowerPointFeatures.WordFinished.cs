@@ -5,7 +5,7 @@ namespace AdlamOffice {
     public partial class PowerPointFeatures {
 		public void WordFinished(bool autoCap) {
 			var selection = Selection();
-			if (selection == null || (int)selection.Type != 3 /*ppSelectionText*/)
+			if (selection == null || (int)selection.Type != ppSelectionText)
 				return;
 			var range = selection.TextRange2;
 			if ((int)range.Length != 0)

@@ -8,7 +8,8 @@ namespace AdlamOffice
         const int RTL = 2;
         const int LTR = 1;
         const int msoTrue = -1, msoFalse = 0;
-        const int SelText = 3, SelShapes = 2;
+        const int ppSelectionText = 3, ppSelectionShapes = 2;
+        const int msoPlaceholder = 14;
         const int PhSlideNumber = 13;
         readonly dynamic app;
         readonly HashSet<string> applied = new HashSet<string>(StringComparer.OrdinalIgnoreCase);

@@ -18,8 +18,7 @@ namespace AdlamOffice
 				StripTypedPrefixes(app.Selection.Range);
 				dynamic template = AdlamListTemplate(doc, mark);
 				dynamic range = app.Selection.Range;
-				// wdReadingOrderRtl
-				range.ParagraphFormat.ReadingOrder = 0;
+				range.ParagraphFormat.ReadingOrder = RtlOrder;
 				bool alreadyList = false;
 				try
 				{

@@ -5,13 +5,13 @@ namespace AdlamOffice
         private void MapAdlamLetters(dynamic range, bool toUpper)
         {
             string text = (string)(range.Text ?? string.Empty);
-            for (int i = 0; i < 34; i++)
+            for (int i = 0; i < AdlamText.CaseOffset; i++)
             {
-                int upper = 125218 + i, lower = 125184 + i;
-                string fromText = AdlamText.FromCodePoint(toUpper ? upper : lower);
-                string toText = AdlamText.FromCodePoint(toUpper ? lower : upper);
+                int small = AdlamText.SmallFirst + i, capital = AdlamText.CapitalFirst + i;
+                string fromText = AdlamText.FromCodePoint(toUpper ? small : capital);
+                string toText = AdlamText.FromCodePoint(toUpper ? capital : small);
                 if (text.Contains(fromText))
-                    FindReplace(range, fromText, toText, 2);
+                    FindReplace(range, fromText, toText, ReplaceAll);
             }
         }
 
@@ -60,15 +60,15 @@ namespace AdlamOffice
                     {
                         if (!lettered && (sentenceStart || !sentencesOnly) && AdlamText.IsSmall(cp))
                         {
-                            FindReplace(w,AdlamText.FromCodePoint(cp),AdlamText.FromCodePoint(AdlamText.ToUpper(cp)),1);
-                            if(cp==125234 && i+2<s.Length && char.IsHighSurrogate(s[i+1])){int next=char.ConvertToUtf32(s[i+1],s[i+2]); if(AdlamText.IsNasalPartner(next) && AdlamText.IsSmall(next)) FindReplace(w,AdlamText.FromCodePoint(next),AdlamText.FromCodePoint(AdlamText.ToUpper(next)),1);} 
+                            FindReplace(w,AdlamText.FromCodePoint(cp),AdlamText.FromCodePoint(AdlamText.ToUpper(cp)),ReplaceOne);
+                            if(cp==AdlamText.SmallNun && i+2<s.Length && char.IsHighSurrogate(s[i+1])){int next=char.ConvertToUtf32(s[i+1],s[i+2]); if(AdlamText.IsNasalPartner(next) && AdlamText.IsSmall(next)) FindReplace(w,AdlamText.FromCodePoint(next),AdlamText.FromCodePoint(AdlamText.ToUpper(next)),ReplaceOne);} 
                         }
                         lettered=true; sentenceStart=false; if(!sentencesOnly) break;
                     }
                     else if(sentencesOnly)
                     {
                         if(cp=='.'||cp=='!'||cp=='?'||cp==0x061F||cp==0x06D4||cp==0x2E2E||
-                           cp==0x1E95E||cp==0x1E95F||cp=='\r'||cp=='\v') sentenceStart=true;
+                           cp==AdlamText.InitialExclamation||cp==AdlamText.InitialQuestion||cp=='\r'||cp=='\v') sentenceStart=true;
                     }
                 }
             }

@@ -28,9 +28,9 @@ namespace AdlamOffice
             var tpl = app.NormalTemplate.OpenAsDocument();
             try
             {
-                var style = tpl.Styles.Item(-1);
+                var style = tpl.Styles.Item(StyleNormal);
                 SetFonts(style.Font, Settings.Font, true);
-                style.ParagraphFormat.ReadingOrder = 0;
+                style.ParagraphFormat.ReadingOrder = RtlOrder;
                 try
                 {
                     foreach(var sec in tpl.Sections)

@@ -26,14 +26,14 @@ namespace AdlamOffice
                 for (int i = 0; i <= 9; i++)
                 {
                     string western = ((char)('0' + i)).ToString();
-                    string adlam = AdlamText.FromCodePoint(0x1E950 + i); // ADLaM digit N
+                    string adlam = AdlamText.FromCodePoint(AdlamText.DigitZero + i);
 
                     // Western -> ADLaM: replace plain digit with glyph
                     if (toAdlam && src.Contains(western))
-                        FindReplace(target, western, adlam, 2);
+                        FindReplace(target, western, adlam, ReplaceAll);
                     // ADLaM -> Western: replace glyph with plain digit
                     if (!toAdlam && src.Contains(adlam))
-                        FindReplace(target, adlam, western, 2);
+                        FindReplace(target, adlam, western, ReplaceAll);
                 }
             }
             finally

@@ -14,7 +14,7 @@ namespace AdlamOffice
             }
             catch
             {
-                app.Selection.ParagraphFormat.ReadingOrder = rtl ? 0 : 1;
+                app.Selection.ParagraphFormat.ReadingOrder = rtl ? RtlOrder : LtrOrder;
             }
         }
     }

@@ -43,7 +43,7 @@ namespace AdlamOffice
                     }
 
                     // Paragraph direction, set through the range
-                    paragraphRange.ParagraphFormat.ReadingOrder = 0; // wdReadingOrderRtl
+                    paragraphRange.ParagraphFormat.ReadingOrder = RtlOrder;
 
                     // Font, set through the range
                     SetFonts(paragraphRange.Font, targetFont, true);

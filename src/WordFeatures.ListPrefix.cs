@@ -38,8 +38,7 @@ namespace AdlamOffice
         {
             try
             {
-                // right-to-left
-                p.Range.ParagraphFormat.ReadingOrder = 0;
+                p.Range.ParagraphFormat.ReadingOrder = RtlOrder;
             }
             catch
             {

@@ -14,13 +14,13 @@ namespace AdlamOffice
                 // Default style: font and right-to-left reading order.
                 try
                 {
-                    dynamic style = doc.Styles.Item(-1);
+                    dynamic style = doc.Styles.Item(StyleNormal);
                     SetFonts(style.Font, font, true);
-                    style.ParagraphFormat.ReadingOrder = 0;
+                    style.ParagraphFormat.ReadingOrder = RtlOrder;
                 }
                 catch { }
 
-                try { doc.Content.ParagraphFormat.ReadingOrder = 0; } catch { }
+                try { doc.Content.ParagraphFormat.ReadingOrder = RtlOrder; } catch { }
                 try { SetFonts(doc.Content.Font, font, false); } catch { }
 
                 // Sections: right-to-left page direction.

@@ -72,7 +72,7 @@ namespace AdlamOffice
                 }
                 SetListFont(t, Settings.DigitFont);
                 dynamic range = app.Selection.Range;
-                range.ParagraphFormat.ReadingOrder = 0;   // wdReadingOrderRtl
+                range.ParagraphFormat.ReadingOrder = RtlOrder;
                 bool hadList = false;
                 try { hadList = (int)range.ListFormat.ListType != 0; }
                 catch

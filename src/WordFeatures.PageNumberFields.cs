@@ -4,7 +4,7 @@ namespace AdlamOffice
 {
     public partial class WordFeatures
     {
-        public void TypeDigit(int d) => app.Selection.TypeText(AdlamText.FromCodePoint(0x1E950 + d));
+        public void TypeDigit(int d) => app.Selection.TypeText(AdlamText.FromCodePoint(AdlamText.DigitZero + d));
 
         private static string Esc(string s) => s.Replace("&", "&amp;")
                                                .Replace("<", "&lt;")
@@ -38,8 +38,8 @@ namespace AdlamOffice
 
         private static string AdlamDigitChain(string source, int k, int d)
         {
-            string digit = AdlamText.FromCodePoint(0x1E950 + d);
-            string inner = (d == 8) ? AdlamText.FromCodePoint(0x1E959) : AdlamDigitChain(source, k, d + 1);
+            string digit = AdlamText.FromCodePoint(AdlamText.DigitZero + d);
+            string inner = (d == 8) ? AdlamText.FromCodePoint(AdlamText.DigitNine) : AdlamDigitChain(source, k, d + 1);
             return Field(" IF ", DigitValue(source, k), " = " + d + " \"" + digit + "\" \"", inner, "\" ");
         }
 
@@ -53,7 +53,7 @@ namespace AdlamOffice
         private static string AdlamNumberFields(string source)
         {
             var sb = new StringBuilder();
-            for (int k = 3; k >= 0; k--)
+            for (int k = MaxPageDigits - 1; k >= 0; k--)
                 sb.Append(DigitField(source, k));
             return sb.ToString();
         }

@@ -26,7 +26,7 @@ namespace AdlamOffice {
                             try { text = field.Code.Text; } catch { }
                             try { name = (string)(field.Code.Characters.First.Font.Name ?? string.Empty); } catch { }
                             string target = null;
-                            if (text.Contains(AdlamText.FromCodePoint(0x1E950)))
+                            if (text.Contains(AdlamText.FromCodePoint(AdlamText.DigitZero)))
                             {
                                 target = numberFont;
                             }

@@ -20,7 +20,7 @@ namespace AdlamOffice
                 f.Wrap = 0;
                 try
                 {
-                    f.Execute(Replace: 2);
+                    f.Execute(Replace: ReplaceAll);
                 }
                 catch
                 {

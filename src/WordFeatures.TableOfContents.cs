@@ -31,14 +31,14 @@ namespace AdlamOffice
                     toc.Update();
                     var range = toc.Range;
                     string txt = (string)(range.Text ?? string.Empty);
-                    try { range.ParagraphFormat.ReadingOrder = 0; } catch { }
+                    try { range.ParagraphFormat.ReadingOrder = RtlOrder; } catch { }
                     SetFonts(range.Font, (string)Settings.Font, true);
                     for (int i = 0; i <= 9; i++)
                     {
                         string digit = ((char)('0' + i)).ToString();
                         if (txt.Contains(digit))
                         {
-                            FindReplace(toc.Range, digit, AdlamText.FromCodePoint(125264 + i), 2);
+                            FindReplace(toc.Range, digit, AdlamText.FromCodePoint(AdlamText.DigitZero + i), ReplaceAll);
                         }
                     }
                     if (txt.IndexOf('\t') >= 0) { hit = true; }
