@@ -264,17 +264,16 @@ namespace AdlamOffice
             if (!Settings.ExcelMode) return;
             bool convertNumbers = Settings.ExcelConvertOnEntry;
             bool autoCapital = Settings.AutoCapital;
-            object rng = target;
             try
             {
-                object cells = rng.GetType().InvokeMember("Cells", System.Reflection.BindingFlags.GetProperty, null, rng, null);
+                object cells = target.GetType().InvokeMember("Cells", System.Reflection.BindingFlags.GetProperty, null, target, null);
                 if (Convert.ToDouble(cells.GetType().InvokeMember("CountLarge", System.Reflection.BindingFlags.GetProperty, null, cells, null)) > 2000) return;
             }
             catch
             {
                 try
                 {
-                    object cells = rng.GetType().InvokeMember("Cells", System.Reflection.BindingFlags.GetProperty, null, rng, null);
+                    object cells = target.GetType().InvokeMember("Cells", System.Reflection.BindingFlags.GetProperty, null, target, null);
                     if ((int)cells.GetType().InvokeMember("Count", System.Reflection.BindingFlags.GetProperty, null, cells, null) > 2000) return;
                 }
                 catch { return; }
@@ -285,8 +284,8 @@ namespace AdlamOffice
                 new object[] { false });
             try
             {
-                foreach (object cell in (IEnumerable)rng.GetType().InvokeMember("Cells",
-                    System.Reflection.BindingFlags.GetProperty, null, rng, null))
+                foreach (object cell in (IEnumerable)target.GetType().InvokeMember("Cells",
+                    System.Reflection.BindingFlags.GetProperty, null, target, null))
                 {
                     if ((bool)cell.GetType().InvokeMember("HasFormula", System.Reflection.BindingFlags.GetProperty, null, cell, null))
                         continue;

@@ -19,14 +19,14 @@ namespace AdlamOffice
         {
             try
             {
-                dynamic range = Selection();
-                if (range == null || (int)range.Type != ppSelectionText)
+                dynamic sel = Selection();
+                if (sel == null || (int)sel.Type != ppSelectionText)
                 {
                     return;
                 }
 
-                dynamic shape = range.ShapeRange.Item(1).TextFrame2.TextRange;
-                int first = range.TextRange2.Start;
+                dynamic shape = sel.ShapeRange.Item(1).TextFrame2.TextRange;
+                int first = sel.TextRange2.Start;
                 int index = ParagraphIndex(shape, first);
                 dynamic draft = shape.Paragraphs(index, 1);
                 if (AdlamText.ListPrefixDigitLength((string)draft.Text + " ") > 0)
@@ -34,7 +34,7 @@ namespace AdlamOffice
                     return;
                 }
 
-                bool sourceLineBreak = first == (int)draft.Start;
+                bool caretAtStart = first == (int)draft.Start;
                 SetPrefix(draft, next, mark);
                 int number = next;
                 // Subsequent source list paragraphs continue the run.
@@ -51,7 +51,7 @@ namespace AdlamOffice
                     SetPrefix(paragraph, ++number, text[digits]);
                 }
 
-                if (sourceLineBreak)
+                if (caretAtStart)
                 {
                     dynamic paragraph = shape.Paragraphs(index, 1);
                     int caret = (int)paragraph.Start + Units(AdlamText.FormatNumber(next, 0) + mark + '\u2003', Utf16(paragraph));

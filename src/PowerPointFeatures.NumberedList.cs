@@ -26,20 +26,20 @@ namespace AdlamOffice
 
         public void Renumber()
         {
-            foreach (dynamic aShape in this.SelectedTexts(true))
+            foreach (dynamic textRange in this.SelectedTexts(true))
             {
-                var aTextRange = TextOfShapeOf(aShape) ?? aShape;
-                int count = aTextRange.Paragraphs.Count;
+                var shape = TextOfShapeOf(textRange) ?? textRange;
+                int count = shape.Paragraphs.Count;
                 int number = 0;
                 for (int i = 1; i <= count; i++)
                 {
-                    if (HasPrefix(aTextRange, i))
+                    if (HasPrefix(shape, i))
                     {
-                        var paragraph = aTextRange.Paragraphs(i, 1);
+                        var paragraph = shape.Paragraphs(i, 1);
                         string text = paragraph.Text;
                         SetPrefix(paragraph, ++number, text[AdlamText.ListPrefixDigitLength(text + " ")]);
                     }
-                    else if (((string)aTextRange.Paragraphs(i, 1).Text).Trim(new char[] { '\r', '\n', ' ', '\t', '\v' }).Length > 0)
+                    else if (((string)shape.Paragraphs(i, 1).Text).Trim(new char[] { '\r', '\n', ' ', '\t', '\v' }).Length > 0)
                     {
                         number = 0;
                     }

@@ -7,14 +7,14 @@ namespace AdlamOffice
         /// </summary>
         public string SelectedWord()
         {
-            dynamic app = Selection();
+            dynamic sel = Selection();
 
             try
             {
-                if (null != app &&
-                    (int)app.Type == ppSelectionText)
+                if (null != sel &&
+                    (int)sel.Type == ppSelectionText)
                 {
-                    return (((string)app.TextRange2.Text) ?? string.Empty).Trim();
+                    return (((string)sel.TextRange2.Text) ?? string.Empty).Trim();
                 }
             }
             catch { }
@@ -24,12 +24,12 @@ namespace AdlamOffice
 
         public bool TextIsSelected()
         {
-            dynamic app = Selection();
+            dynamic sel = Selection();
 
             try
             {
-                return null != app &&
-                    (int)app.Type == ppSelectionText;
+                return null != sel &&
+                    (int)sel.Type == ppSelectionText;
             }
             catch { return false; }
         }

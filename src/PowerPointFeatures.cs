@@ -18,12 +18,12 @@ namespace AdlamOffice
 
         dynamic ActivePresentation()
         {
-            try { return (((dynamic)app).Presentations.Count > 0) ? ((dynamic)app).ActivePresentation : null; }
+            try { return (app.Presentations.Count > 0) ? app.ActivePresentation : null; }
             catch { return null; }
         }
         dynamic Selection()
         {
-            try { return ((dynamic)app).ActiveWindow.Selection; } catch { return null; }
+            try { return app.ActiveWindow.Selection; } catch { return null; }
         }
 
         static void SetFont(dynamic font2, string name)

@@ -54,25 +54,13 @@ namespace AdlamOffice
                                           from == paraStart)) return;
             int start = from + (unitOffsets ? n : CodePoints(before.Substring(0, n)));
             if (start == lastCapitalized) return;
-            string run2 = before.Substring(n, AdlamText.InitialLength(before.Substring(n, Math.Min(4, run - n))));
+            string initial = before.Substring(n, AdlamText.InitialLength(before.Substring(n, Math.Min(4, run - n))));
             dynamic range = selection.Range.Duplicate;
-            range.SetRange(start, start + (unitOffsets ? run2.Length : run2.Length / 2));
-            if (((string)range.Text) != run2) return;
-            range.Text = AdlamText.Upper(run2);
+            range.SetRange(start, start + (unitOffsets ? initial.Length : initial.Length / 2));
+            if (((string)range.Text) != initial) return;
+            range.Text = AdlamText.Upper(initial);
             lastCapitalized = start;
         }
-
-
-private static int CodePoints(string t)
-{
-    int n = 0;
-    for (int i = 0; i < t.Length; i++)
-    {
-        if (char.IsHighSurrogate(t[i]) && i + 1 < t.Length) i++;
-        n++;
-    }
-    return n;
-}
 
         private bool BeginUndo(string name)
         {

@@ -47,8 +47,7 @@ namespace AdlamOffice
         public string SelectedWord()
         {
             dynamic range = TargetRange();
-            string selected = ((string)range.Text ?? string.Empty).Trim();
-            return selected;
+            return ((string)range.Text ?? string.Empty).Trim();
         }
 
         public void CapitalizeSelectedWord()
@@ -59,16 +58,14 @@ namespace AdlamOffice
             // the trailing whitespace is preserved on output.
             string kept = original.TrimEnd(' ', '\u00A0');
             // The rewritten word replaces the selection.
-            string fixed2 = AdlamText.AdlamNameFix(kept);
-            if (fixed2 == null) return;
+            string fixedWord = AdlamText.AdlamNameFix(kept);
+            if (fixedWord == null) return;
 
             dynamic dup = range.Duplicate;
-            int rangeStart = (int)range.Start;
-            int rangeEnd = (int)range.End;
-            dup.SetRange(rangeStart, rangeEnd - (original.Length - kept.Length));
+            dup.SetRange((int)range.Start, (int)range.End - (original.Length - kept.Length));
 
             if ((string)dup.Text == kept)
-                dup.Text = fixed2;
+                dup.Text = fixedWord;
         }
     }
 }

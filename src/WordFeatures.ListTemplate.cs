@@ -24,7 +24,7 @@ namespace AdlamOffice
             // Reuse an existing template with the right name.
             try
             {
-                foreach (dynamic existing in (System.Collections.IEnumerable)((dynamic)doc).ListTemplates)
+                foreach (dynamic existing in ((dynamic)doc).ListTemplates)
                 {
                     if ((string)existing.Name == name)
                     {

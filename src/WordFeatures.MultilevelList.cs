@@ -24,7 +24,7 @@ namespace AdlamOffice
                 dynamic t = null;
                 try
                 {
-                    foreach (dynamic cand in (System.Collections.IEnumerable)doc.ListTemplates)
+                    foreach (dynamic cand in doc.ListTemplates)
                     {
                         if ((string)cand.Name == "ADLaMMulti") { t = cand; break; }
                     }
@@ -90,7 +90,7 @@ namespace AdlamOffice
                 // Log the resulting level and number of each paragraph.
                 try
                 {
-                    foreach (dynamic pg in (System.Collections.IEnumerable)app.Selection.Range.Paragraphs)
+                    foreach (dynamic pg in app.Selection.Range.Paragraphs)
                     {
                         Log.Write("Multilevel applied: level " + (int)pg.Range.ListFormat.ListLevelNumber + ", number '" + Plain((string)pg.Range.ListFormat.ListString) + "'");
                     }

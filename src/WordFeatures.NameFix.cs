@@ -8,7 +8,7 @@ namespace AdlamOffice
         // with its corrected Adlam name, if there is one.
         public void FixAdlamNameBeforeCursor()
         {
-            dynamic sel = ((dynamic)app).Selection;
+            dynamic sel = app.Selection;
             int start = sel.Start;
             if (start != (int)sel.End) return;   // don't disturb an active selection
             int paraStart = sel.Paragraphs.First.Range.Start;

@@ -1,5 +1,3 @@
-using System.Collections;
-
 namespace AdlamOffice
 {
     public partial class WordFeatures
@@ -14,13 +12,13 @@ namespace AdlamOffice
             {
                 if (where == "cursor")
                 {
-                    dynamic sel = ((dynamic)app).Selection.Range;
+                    dynamic sel = app.Selection.Range;
                     sel.InsertXML(pageXml);
                     try { sel.Fields.Update(); } catch { }
                     return;
                 }
                 // All sections
-                foreach (dynamic sectObj in (IEnumerable)doc.Sections)
+                foreach (dynamic sectObj in doc.Sections)
                 {
                     for (int wi = 1; wi <= 3; wi++)
                     {

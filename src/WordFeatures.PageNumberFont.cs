@@ -14,12 +14,12 @@ namespace AdlamOffice {
             bool undoStarted = BeginUndo("ADLaM Number Font");
             try
             {
-                foreach (dynamic range in (System.Collections.IEnumerable)doc.StoryRanges)
+                foreach (dynamic range in doc.StoryRanges)
                 {
                     dynamic story = range;
                     while (story != null)
                     {
-                        foreach (dynamic field in (System.Collections.IEnumerable)story.Fields)
+                        foreach (dynamic field in story.Fields)
                         {
                             string text = string.Empty;
                             string name = string.Empty;
@@ -60,7 +60,7 @@ namespace AdlamOffice {
                 {
                     try
                     {
-                        foreach (dynamic list in (System.Collections.IEnumerable)doc.ListTemplates)
+                        foreach (dynamic list in doc.ListTemplates)
                         {
                             string listName = list.Name;
                             if (listName == "ADLaMDot" || listName == "ADLaMParen" || listName == "ADLaMMulti")
@@ -71,7 +71,7 @@ namespace AdlamOffice {
                     }
                     catch { }
                 }
-                foreach (dynamic paragraph in (System.Collections.IEnumerable)doc.Paragraphs)
+                foreach (dynamic paragraph in doc.Paragraphs)
                 {
                     string itemText = paragraph.Range.Text ?? string.Empty;
                     int prefixDigits = AdlamText.ListPrefixDigitLength(itemText);

@@ -7,18 +7,17 @@ namespace AdlamOffice
         private static object PrefixRange(dynamic p, string text)
         {
             int baseStart = p.Range.Start;
-            foreach (int candidate in new int[] { text.Length, CodePointsStatic(text) })
+            foreach (int candidate in new int[] { text.Length, CodePoints(text) })
             {
                 dynamic range = p.Range.Duplicate;
                 range.SetRange(baseStart, baseStart + candidate);
 
-                string rangeText = (string)range.Text;
-                if (rangeText == text) return range;
+                if ((string)range.Text == text) return range;
             }
             return null;
         }
 
-        private static int CodePointsStatic(string t)
+        private static int CodePoints(string t)
         {
             int k = 0;
             for (int i = 0; i < t.Length; i++)

@@ -20,7 +20,7 @@ namespace AdlamOffice
             {
                 dynamic range = app.Selection.Range;
                 // Silently ignore "no numbering anywhere" so the per-paragraph pass below still runs.
-                try { dynamic listFmt = range.ListFormat; listFmt.RemoveNumbers(); } catch { }
+                try { range.ListFormat.RemoveNumbers(); } catch { }
 
                 foreach (dynamic d in range.Paragraphs)
                 {

@@ -12,27 +12,27 @@ namespace AdlamOffice
         /// </summary>
         public bool TableOfContents()
         {
-            object doc = ActiveDocOrNull();
+            dynamic doc = ActiveDocOrNull();
             if (doc == null) { return true; }  // no active document
 
             bool undoStarted = BeginUndo("ADLaM Table of Contents");
             try
             {
-                try { ((dynamic)doc).ActiveWindow.View.ShowFieldCodes = false; } catch { }
-                int count = (int)((dynamic)doc).TablesOfContents.Count;
+                try { doc.ActiveWindow.View.ShowFieldCodes = false; } catch { }
+                int count = (int)doc.TablesOfContents.Count;
                 if (count == 0)
                 {
                     dynamic selRange = app.Selection.Range;
-                    ((dynamic)doc).TablesOfContents.Add(Range: selRange, UseHeadingStyles: true, UpperHeadingLevel: 1, LowerHeadingLevel: 3, IncludePageNumbers: true, RightAlignPageNumbers: true, UseHyperlinks: true);
+                    doc.TablesOfContents.Add(Range: selRange, UseHeadingStyles: true, UpperHeadingLevel: 1, LowerHeadingLevel: 3, IncludePageNumbers: true, RightAlignPageNumbers: true, UseHyperlinks: true);
                 }
                 bool hit = false;
-                foreach (dynamic toc in (System.Collections.IEnumerable)((dynamic)doc).TablesOfContents)
+                foreach (dynamic toc in doc.TablesOfContents)
                 {
                     toc.Update();
                     var range = toc.Range;
                     string txt = (string)(range.Text ?? string.Empty);
                     try { range.ParagraphFormat.ReadingOrder = RtlOrder; } catch { }
-                    SetFonts(range.Font, (string)Settings.Font, true);
+                    SetFonts(range.Font, Settings.Font, true);
                     for (int i = 0; i <= 9; i++)
                     {
                         string digit = ((char)('0' + i)).ToString();

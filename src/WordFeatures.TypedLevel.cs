@@ -37,7 +37,7 @@ namespace AdlamOffice
         {
             bool whole = (int)r.End - (int)r.Start == t.Length;
             string probe = t.Substring(0, len + 2);
-            return whole ? probe.Length : CodePointsStatic(probe);
+            return whole ? probe.Length : CodePoints(probe);
         }
     }
 }
