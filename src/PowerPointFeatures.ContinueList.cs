@@ -54,7 +54,7 @@ namespace AdlamOffice
                 if (caretAtStart)
                 {
                     dynamic paragraph = shape.Paragraphs(index, 1);
-                    int caret = (int)paragraph.Start + Units(AdlamText.FormatNumber(next, 0) + mark + '\u2003', Utf16(paragraph));
+                    int caret = (int)paragraph.Start + Units(AdlamText.FormatNumber(next, 0) + mark + AdlamText.ListSpace, Utf16(paragraph));
                     shape.Characters(caret, 0).Select();
                 }
             }

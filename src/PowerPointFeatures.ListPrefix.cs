@@ -14,10 +14,10 @@ namespace AdlamOffice
             {
                 string detected = prev.Substring(0, have + 2);
                 dynamic range = p.Characters(1, Units(detected, utf16));
-                string want = num + '\u2003';                      // numeral + em space
+                string want = num + AdlamText.ListSpace;
                 if ((string)range.Text == detected && detected != want) range.Text = want;
             }
-            else p.InsertBefore(num + '\u2003');
+            else p.InsertBefore(num + AdlamText.ListSpace);
 
             try { dynamic r = p.Characters(1, Units(num, utf16)); SetFont(r.Font, Settings.NumberFont); }
             catch { }

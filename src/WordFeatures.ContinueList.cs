@@ -17,9 +17,9 @@ namespace AdlamOffice
 
             string placeholder = Placeholder(level) + mark;
             if ((int)selection.Start == (int)range.Start && (int)selection.End == (int)selection.Start)
-                selection.TypeText(placeholder + '\u2003');
+                selection.TypeText(placeholder + AdlamText.ListSpace);
             else
-                range.InsertBefore(placeholder + '\u2003');
+                range.InsertBefore(placeholder + AdlamText.ListSpace);
             this.StyleTextListParagraph(selection.Paragraphs.First, placeholder);
             this.RenumberBlock(selection.Paragraphs.First);
         }

@@ -33,12 +33,12 @@ namespace AdlamOffice
                     if (!AdlamText.ContainsAdlam(text)) continue;
 
                     // Apply mark only in legacy mode
-                    if (Settings.LegacyMode && text.Length > 0 && text[0] != '\u200F')
+                    if (Settings.LegacyMode && text.Length > 0 && text[0] != AdlamText.RLM)
                     {
                         int at = paragraphRange.Start;   // the mark shifts the selection after it
                         if (at <= originalStart) originalStart++;
                         if (at <= originalEnd) originalEnd++;
-                        paragraphRange.InsertBefore('\u200F'.ToString());
+                        paragraphRange.InsertBefore(AdlamText.RLM.ToString());
                         paragraphRange = paragraph.Range;
                     }
 

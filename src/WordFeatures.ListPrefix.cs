@@ -23,13 +23,13 @@ namespace AdlamOffice
                     dynamic tabRange = PrefixRange(p, numberAndMark + "\t");
                     if (tabRange != null)
                     {
-                        tabRange.Text = numberAndMark + '\u2003';
+                        tabRange.Text = numberAndMark + AdlamText.ListSpace;
                     }
                 }
             }
             else
             {
-                p.Range.InsertBefore(numberAndMark + '\u2003');
+                p.Range.InsertBefore(numberAndMark + AdlamText.ListSpace);
             }
             StyleTextListParagraph(p, numberAndMark);
         }

@@ -74,7 +74,7 @@ namespace AdlamOffice
         /// <summary>Whitespace test that also treats right-to-left marks, cell markers and non-breaking spaces as blank.</summary>
         private static bool IsBlank(string t)
         {
-            return (t ?? string.Empty).Trim(new char[] { '\r', '\n', ' ', '\t', '\u200F', '\u0007', '\u00A0' }).Length == 0;
+            return (t ?? string.Empty).Trim(new char[] { '\r', '\n', ' ', '\t', AdlamText.RLM, '\u0007', '\u00A0' }).Length == 0;
         }
 
         /// <summary>Sample ADLaM hierarchical label with every component set to 1.</summary>
